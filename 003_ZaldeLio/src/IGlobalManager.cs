@@ -1,0 +1,7 @@
+namespace ZaldeLio
+{
+    public interface IGlobalManager
+    {
+        bool RivetOnly { get; set; }
+    }
+}
