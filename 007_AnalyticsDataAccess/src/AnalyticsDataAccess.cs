@@ -105,7 +105,7 @@ namespace AnalyticsDataAccess
             bool bResult = true;
             if (_eventDBUpdated == null)
             {
-                bResult = EventWaitHandle.TryOpenExisting("Global\\IntelRNDBUpdated", EventWaitHandleRights.Synchronize, out _eventDBUpdated);
+                bResult = EventWaitHandleAcl.TryOpenExisting("Global\\IntelRNDBUpdated", EventWaitHandleRights.Synchronize, out _eventDBUpdated);
             }
             return bResult;
         }
@@ -117,6 +117,10 @@ namespace AnalyticsDataAccess
 
         public void Dispose()
         {
+            // Cleanup sets the close event first, so the worker is told to stop before the
+            // handles go.
+            Dispose(true);
+
             if (_eventDBUpdated != null)
             {
                 _eventDBUpdated.Dispose();
@@ -127,8 +131,6 @@ namespace AnalyticsDataAccess
                 _eventClose.Dispose();
                 _eventClose = null;
             }
-
-            Dispose(true);
 
             GC.SuppressFinalize(this);
         }
