@@ -66,6 +66,9 @@ namespace MibeNo
         [TypeLibFunc(TypeLibFuncFlags.FHidden)]
         void Diagnostics([In] int lAction, [In] int lParameter1, [In] int lParameter2, [In, MarshalAs(UnmanagedType.BStr)] string bstrParameter3, [Out, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_BSTR)] out string[] ppArrayDiagnosticResults);
 
+        [DispId(2)]
+        int DriverState { [DispId(2)] get; }
+
         /// <summary>
         /// The five output arrays run in parallel, one index per service. With bOnlyActive true,
         /// the list is restricted to active services.
@@ -109,9 +112,9 @@ namespace MibeNo
             [Out] out long pi64BandwidthDown
         );
 
-        /// <summary>
-        /// This method has DispId 5, while the other methods use 1 to 3.
-        /// </summary>
+        [DispId(4)]
+        bool IsRunning { [DispId(4)] get; }
+
         [DispId(5)]
         void Cancel();
     };
@@ -131,6 +134,11 @@ namespace MibeNo
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.IDispatch)]
         public virtual extern object GetMultiInterfaceRoutingManager([In] int lMultiInterfaceRoutingManagerType);
+
+        public virtual extern int MultiInterfaceMode { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+        public virtual extern int MultiInterfaceSmartRedirectionMode { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+        public virtual extern int MultiInterfacePriorityMappingMode { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+        public virtual extern int MultiInterfaceRoutingManagerType { [MethodImpl(MethodImplOptions.InternalCall)] get; }
     }
 
 

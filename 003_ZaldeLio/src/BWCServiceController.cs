@@ -112,11 +112,11 @@ namespace ZaldeLio
 
         /// <summary>
         /// Subscribes before connecting so the state change raised by the first connect is
-        /// forwarded. Calling this twice adds the handler twice, and every state change would then
-        /// be forwarded twice.
+        /// forwarded. The handler is removed first, so calling this again does not add it twice.
         /// </summary>
         static bool InitializeService()
         {
+            ServiceConnection.ServiceConnectionChangedState -= ServiceConnectionChangedStateCallback;
             ServiceConnection.ServiceConnectionChangedState += ServiceConnectionChangedStateCallback;
             return ServiceConnection.ReConnectToService();
         }
@@ -475,10 +475,11 @@ namespace ZaldeLio
 
             try
             {
-                // The class is activated by its fixed CLSID, not a ProgID. The cast throws when
+                // The class is activated by its fixed CLSID, not a ProgID; where COM has no class
+                // for it, ServiceActivation names a replacement type. The cast throws when
                 // the returned object does not implement the expected interface, and the catch
                 // below handles that.
-                _pIBandwidthControlManager = (MibeNo.BandwidthControlManager)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("BF2E3B84-9D7F-4DA7-9EDC-104BDCC37727")));
+                _pIBandwidthControlManager = (MibeNo.BandwidthControlManager)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("BF2E3B84-9D7F-4DA7-9EDC-104BDCC37727")) ?? ServiceActivation.FallbackType());
                 if (_pIBandwidthControlManager != null)
                 {
                     // The numeric arguments are passed as they are; their meaning is defined by

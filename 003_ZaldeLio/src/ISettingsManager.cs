@@ -1,0 +1,7 @@
+namespace ZaldeLio
+{
+    public interface ISettingsManager
+    {
+        void ClearCachedSettings();
+    }
+}
