@@ -71,7 +71,6 @@ namespace EvlaVan
                 DEBUG.DEBUG_OUT(10, MAIN.DbgHdr + string.Format("InitAdapterGuidIndexReferences: APS(index={0}): GetAdapterGuidForIndex failed! INDEX IS INVALID?\n", index));
             }
             // The GUIDs of both adapter slots are cached whatever this object's own index is.
-            // Every allow-list and deny-list read uses the slot 0 GUID.
             REGISTRY.GetAdapterGuidForIndex(0, ref _guid_0);
             REGISTRY.GetAdapterGuidForIndex(1, ref _guid_1);
             try
@@ -133,7 +132,7 @@ namespace EvlaVan
         /// This runs at the start of almost every accessor. It re-reads the adapter count, and when
         /// set-up had failed it retries InitAdapterGuidIndexReferences, but only if the index is
         /// now below that count. For example, with index 1 and a count of 1 there is no retry. If
-        /// the count cannot be read, the object is marked bad before that check.
+        /// the count cannot be read, the object is marked bad and no retry is made.
         /// </summary>
         private void CheckForBadInit()
         {
@@ -142,6 +141,8 @@ namespace EvlaVan
             {
                 _badInit = true;
                 DEBUG.DEBUG_OUT(10, MAIN.DbgHdr + "CheckForBadInit: GetRegistryNumWifiAdapters failed [SET _badInit = true]\n");
+                // No retry on a stale count: the set-up reads DriverVersion, which comes back here.
+                return;
             }
 
             if (_badInit)
@@ -837,7 +838,7 @@ namespace EvlaVan
             {
                 if (MAIN.UnauthorizedPipeAccess) { throw new Exception("Unauthorized"); }
                 CheckForBadInit();
-                return REGISTRY.GetDenylistFromRegistry(_guid_0);
+                return REGISTRY.GetDenylistFromRegistry(_guid);
             }
             set
             {
@@ -851,7 +852,7 @@ namespace EvlaVan
                 if (MAIN.UnauthorizedPipeAccess) { throw new Exception("Unauthorized"); }
                 CheckForBadInit();
                 string denylist_json = "";
-                if (REGISTRY.GetRegistryDenylistJson(_guid_0, ref denylist_json))
+                if (REGISTRY.GetRegistryDenylistJson(_guid, ref denylist_json))
                 {
                     // The stored JSON is decoded with FromUnicodeString before it is returned.
                     // When the registry read fails, "[]" is returned as an empty list.
@@ -887,7 +888,7 @@ namespace EvlaVan
             {
                 if (MAIN.UnauthorizedPipeAccess) { throw new Exception("Unauthorized"); }
                 CheckForBadInit();
-                return REGISTRY.GetAllowlistFromRegistry(_guid_0);
+                return REGISTRY.GetAllowlistFromRegistry(_guid);
             }
             set
             {
@@ -902,7 +903,7 @@ namespace EvlaVan
                 if (MAIN.UnauthorizedPipeAccess) { throw new Exception("Unauthorized"); }
                 CheckForBadInit();
                 string allowlist_json = "";
-                if(REGISTRY.GetRegistryAllowlistJson(_guid_0, ref allowlist_json))
+                if(REGISTRY.GetRegistryAllowlistJson(_guid, ref allowlist_json))
                 {
                     return MAIN.FromUnicodeString(allowlist_json);
                 }
@@ -1071,7 +1072,7 @@ connmode +
                     // Sorting runs from the highest score to the lowest. As a result, the first
                     // match in each loop below is the best-scored one. For example, scores 80, 65,
                     // 40 are visited in that order.
-                    clist.Sort((Candidate a, Candidate b) => b.score.CompareTo(a.score)); // sort, high to low score, so we can stop search quickly
+                    clist.Sort((Candidate a, Candidate b) => { double sa, sb; double.TryParse(a.score, out sa); double.TryParse(b.score, out sb); return sb.CompareTo(sa); }); // sort, high to low score, so we can stop search quickly
 
                     string bssid_band = "";
                     // INIT PARAM: FIND FIRST SCORE CANDIDATE in LIST [match bssid, ssid]

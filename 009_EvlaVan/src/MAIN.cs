@@ -13,6 +13,7 @@ namespace EvlaVan
 	using System.Text.RegularExpressions;
 	using System.Threading;
 	using System.Security.Permissions;
+	using NativeWifi;
 
 
 	/// <summary>
@@ -288,10 +289,10 @@ namespace EvlaVan
 						// Added timeout ensures no thread freeze
 						if (!m_NotificationThread.Join(1000))
 						{
-							DEBUG.DEBUG_OUT(101, "KillNotificationThread - m_NotificationThread.Abort\n");
-							// On .NET Framework this raises ThreadAbortException inside the
-							// notification thread.
-							m_NotificationThread.Abort();
+							DEBUG.DEBUG_OUT(101, "KillNotificationThread - closing the notification pipe\n");
+							// Thread.Abort is gone; closing the pipe ends the read the thread
+							// blocks in, and m_NotificationThreadRun (now false) ends its loop.
+							PIPE_HELPER.DisposeAllPipes();
 						}
 					}
 					catch (Exception e1)
@@ -315,12 +316,9 @@ namespace EvlaVan
 				if (m_NotificationHealthThread != null)
 				{
 					DEBUG.DEBUG_OUT(101, "KillNotificationHealthThread - m_NotificationHealthThread.Interrupt\n");
-					// Interrupt breaks the health thread out of its blocking Join or Sleep; Abort
-					// follows immediately without waiting.
+					// Interrupt breaks the health thread out of its blocking Join or Sleep, and
+					// m_NotificationThreadRun (false) ends its loop.
 					m_NotificationHealthThread.Interrupt();
-
-					DEBUG.DEBUG_OUT(101, "KillNotificationHealthThread - m_NotificationHealthThread.Abort\n");
-					m_NotificationHealthThread.Abort();
 
 					m_NotificationHealthThread = null;
 				}
