@@ -1,8 +1,6 @@
-using RNUtilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
 using System.Security.Policy;
 using EvlaVan;
 using IntelConnectPrivacy;
@@ -35,7 +33,7 @@ namespace UIUtils
         private NotificationInfo _bestAP = new NotificationInfo(NotificationType.CURRENT_AP_IS_BEST);
         private DateTime _lastPoll = DateTime.MinValue;
         private object aplistlock = new object();
-        public PhyType adapter_phy = PhyType.PHY_UNKNOWN;
+        public PhyType adapter_phy = PhyType.UNDEFINED;
 
         public KAPSHelper()
         {
@@ -266,7 +264,7 @@ namespace UIUtils
         /// dismissed.
         /// </summary>
         public void CheckForMismatch(bool isKapsEventReq) {
-            if (_currentAP != null && adapter_phy != PhyType.PHY_UNKNOWN && _currentAP.highestPhy != PhyType.PHY_UNKNOWN && isKapsEventReq)
+            if (_currentAP != null && adapter_phy != PhyType.UNDEFINED && _currentAP.highestPhy != PhyType.UNDEFINED && isKapsEventReq)
             {
                 if (adapter_phy > _currentAP.highestPhy)
                 {
@@ -394,10 +392,9 @@ namespace UIUtils
                     CheckForMismatch(isKapsEventReq);
 
 
-                    // This assigns the service's own CandidatesList, and the no-profile candidates
-                    // are then appended to it, so whether the service's list is affected depends
-                    // on whether that property returns a fresh list each time.
-                    copyprofile = _SmartConnect.APS[0].CandidatesList;
+                    // A copy of the service's CandidatesList, so appending the no-profile
+                    // candidates leaves the service's own list untouched.
+                    copyprofile = new List<Candidate>(_SmartConnect.APS[0].CandidatesList);
                     foreach (Candidate c in _SmartConnect.APS[0].NoProfileCandidatesList)
                     {
                         copyprofile.Add(c);
@@ -925,7 +922,7 @@ namespace UIUtils
                 StaticLogger.logger.SendInfo("From KAPS --- " + iface.adapter_Description + " " + iface.mac + " " + iface.ifType.ToString());
                 if (iface.connected == true && iface.ifType != 'G')
                 {
-                    newlist.Add(new APInfo(iface.adapter_Description, iface.mac, iface.score.ToString(), "", "", "", true, iface.ifType.ToString()));
+                    newlist.Add(new APInfo(iface.adapter_Description, iface.mac, iface.score.ToString(), "", "", "", true, iface.ifType.ToString(), ""));
                     StaticLogger.logger.SendInfo("adding apinfo - " + iface.adapter_Description);
                 }
             }

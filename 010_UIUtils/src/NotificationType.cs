@@ -85,6 +85,37 @@ namespace UIUtils
         IE_BETTERAP = 52,
         CLEAR_IE_BETTERAP = 53,
         IE_BETTERAP_VOICE = 54,
-        CLEAR_IE_BETTERAP_VOICE = 55
+        CLEAR_IE_BETTERAP_VOICE = 55,
+
+        // Names the Zalrevia app (006) uses for the codes above
+        NotificationTypeNetworkDisconnected = NO_INTERNET, NotificationTypeNetworkReconnected = INTERNET_RESTORED,
+        NotificationTypeServiceDisconnected = SERVICE_DISCONNECTED, NotificationTypeServiceReconnected = SERVICE_CONNECTED,
+        NotificationTypeVPNInhibited = VPN_INHIBITED, NotificationTypeVPNRestored = CLEAR_VPN_INHIBITED,
+        NotificationTypeBadRecInactiveHasInternet = WWAN_ALWAYS, NotificationTypeGoodRecInactiveHasInternet = CLEAR_WWAN_ALWAYS,
+        NotificationTypeSuggest = ADAPTER_GT_AP_PHY, NotificationTypeSuggestOptimalOrLVI = AP_PHY_GT_ADAPTER, NotificationTypeGoodRecInactiveBadInternet = CLEAR_PHYMISMATCH,
+        NotificationTypeSuggestApAvailable = BETTER_AP_FOUND, NotificationTypeSuggestClear = CURRENT_AP_IS_BEST, NotificationTypeGoodRecActive = AP_CONNECTED,
+        NotificationTypeBadRecBSSLOAD = LOW_BSSLOAD, NotificationTypeGoodRecBSSLOAD = CLEAR_LOW_BSSLOAD,
+        NotificationTypeBadRecRSSI = LOWSQ, NotificationTypeBadRecRSSIClear = CLEAR_LOWSQ,
+        NotificationTypeBadRecActiveDegraded = ETHERNET_LOW_LINKSPEED, NotificationTypeGoodRecActiveDegraded = CLEAR_ETHERNET_LOW_LINKSPEED,
+        NotificationTypePoorWifiGeneral = POOR_WIFI_GENERAL, NotificationTypePoorWifiGeneralClear = CLEAR_POOR_WIFI_GENERAL,
+        NotificationTypeRec_Interference_Roam = DIFF_SSID, NotificationTypeRecInterference_Clear = CLEAR_DIFF_SSID,
+        NotificationTypePriority1Detected = PRIO1_DETECTED, NotificationTypePriority1Detected_Clear = CLEAR_PRIO1_DETECTED,
+        NotificationTypeStreamDetected = STREAM_DETECTED, NotificationTypeStreamDetected_Clear = CLEAR_STREAM_DETECTED,
+        NotificationTypeDownloadDetected = DL_DETECTED, NotificationTypeDownloadDetected_Clear = CLEAR_DL_DETECTED,
+        NotificationTypeAIDetected = AI_DETECTED, NotificationTypeAIDetected_Clear = CLEAR_AI_DETECTED,
+        NotificationTypeWifiBadMoved = BAD_WIFI_MOVED, NotificationTypeEventRemoval = CLEAR_BAD_WIFI_MOVED,
+        NotificationTypeBetterAP = IE_BETTERAP, NotificationTypeBetterAP_Clear = CLEAR_IE_BETTERAP,
+        NotificationTypeBetterAPVoice = IE_BETTERAP_VOICE, NotificationTypeBetterAPVoice_Clear = CLEAR_IE_BETTERAP_VOICE,
+        notifyLegacyDriverDetected = ADAPTER_GT_AP_PHY, notifyBetterAP = BETTER_AP_FOUND, notifyNotInternet = NO_INTERNET, notifyNotService = SERVICE_DISCONNECTED,
+        notifyVPNInhibited = VPN_INHIBITED, notifyCorpPolicy = CORP_AP_DETECTED, notifyITDisabled = OS_ACM_DISABLED,
+
+        // Codes that only the Zalrevia app raises or lists
+        NoRecs = 56, NotificationTypeError = NoRecs, notifyNoRecommendation = NoRecs, NoMsgs = 57, notifyNoMessage = NoMsgs, NoIntelEvents = 58,
+        NotificationTypeInterference = 59, NotificationTypeVPNInhibitionHint = 60, NotificationTypeBadRecChannelCongestion = 61, NotificationTypeGoodRecSystemWide = 62,
+        NotificationTypeBluetoothNoAudio = 63, NotificationTypeBluetoothNoAudio_Clear = 64,
+        PortalAccess = 65, HasInternet = 66, NonOpenCaptive = 67, TunnlrDeviceReport = 68, RefreshStuckConnection = 69, RefreshConnection = 70, DDNSecured = 71, CopyAuthTokenMessage = 72,
+        UpdateAvailable = 73, UpdateUnavailable = 74, CaptivePortalTyrant = 75, NoSecureAvailable = 76, ReconnectCheck = 77,
+        TunnlrSignalEvent = 78, TunnlrActivatedEvent = 79, TunnlrConnectingEvent = 80, TunnlrReasertingEvent = 81, TunnlrDisableEvent = 82, TunnlrConnectComplete = 83, TunnlrReconnectComplete = 84,
+        HIDDEN_WARRANTY_NOTIFICATION = 85, MAN_UPGRADE_MESSAGE = 86, ADVERTORIAL = 87
     };
 }

@@ -10,10 +10,10 @@ namespace UIUtils
 
         public ETWLogger()
         {
-            eventSource = new ETW_EventSource();
+            eventSource = ETW_EventSource.Log;
         }
 
-        [EventSource(Name = "ETW_ICPS_UI", Guid = "{89309D41-9476-4D38-BED8-380E82839007}")]
+        [EventSource(Name = "ETW_ICPS_UIUtils", Guid = "{3C1F0B6E-5A7D-4E2B-9C84-6D2F1A9E7B53}")]
         class ETW_EventSource : EventSource
         {
             /// <summary>
@@ -91,7 +91,7 @@ namespace UIUtils
 
         public ETWForPDHS()
         {
-            eventSource = new ETWForPDHS_EventSource();
+            eventSource = ETWForPDHS_EventSource.Log;
         }
 
         [EventSource(Name = "ETW_ICPS_PDHS", Guid = "{BDF55D67-35BE-4888-9150-587C39EF9009}")]

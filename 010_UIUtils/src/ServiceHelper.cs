@@ -5,11 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.IO;
 using Microsoft.Win32;
-using static RNUtils.MyEnumDescriptionExtension;
 using ZaldeLio;
 using MibeNo;
-using IntelConnectivityNetworkService;
-using RNUtils;
 
 namespace UIUtils
 {
@@ -82,8 +79,8 @@ namespace UIUtils
             STR_CATEGORY_WEBDOWNLOADS,
             STR_CATEGORY_DOWNLOAD,
             STR_CATEGORY_USERDEFINED,
-            STR_CATEGORY_CREATOR,
-            "None"
+            "None",
+            STR_CATEGORY_CREATOR
         };
 
         protected List<ZaldeLio.ICategoryInfo> _listCategory = new List<ZaldeLio.ICategoryInfo>();
@@ -448,7 +445,7 @@ namespace UIUtils
                 _listCategory.Clear();
                 if (_zaldeLio != null)
                 {
-                    _zaldeLio.CategoriesManager.GetCategoryList(ref _listCategory);
+                    _zaldeLio.CategoriesManager.GetCategoryList(out _listCategory);
                 }
             }
 
@@ -748,7 +745,7 @@ namespace UIUtils
             {
                 // true selects Service mode and false selects Tester, matching
                 // isDynamicBWTestingEnabled, which treats any non-Tester mode as enabled.
-                DynamicBandwidthServiceMode mode = (enabled ? DynamicBandwidthServiceMode.Service : DynamicBandwidthServiceMode.Tester);
+                DynamicBandwidthServiceMode mode = (enabled ? DynamicBandwidthServiceMode.DYNAMICBANDWIDTHSERVICEMODE_SERVICE : DynamicBandwidthServiceMode.DYNAMICBANDWIDTHSERVICEMODE_TESTER);
                 if (!_zaldeLio.ConfigurationManager.SetDynamicBandwidthServiceMode(mode))
                 {
                     // return an error
@@ -773,8 +770,8 @@ namespace UIUtils
             errorCode = 0;
 
             // Tester is the fallback when the read fails, so a failure reports false.
-            DynamicBandwidthServiceMode Mode = DynamicBandwidthServiceMode.Tester;
-            if (!_zaldeLio.ConfigurationManager.GetDynamicBandwidthServiceMode(ref Mode))
+            DynamicBandwidthServiceMode Mode = DynamicBandwidthServiceMode.DYNAMICBANDWIDTHSERVICEMODE_TESTER;
+            if (!_zaldeLio.ConfigurationManager.GetDynamicBandwidthServiceMode(out Mode))
             {
                 // Default value if Error
                 StaticLogger.logger.SendError("Error while Getting Dynamic Bandwidth Service mode");
@@ -784,7 +781,7 @@ namespace UIUtils
             StaticLogger.logger.SendInfo(String.Format("Current Dynamic Bandwidth Service Mode = {0}", Mode));
 
             // we are using this variabe as service mode rather than testing mode
-            return Mode != DynamicBandwidthServiceMode.Tester;
+            return Mode != DynamicBandwidthServiceMode.DYNAMICBANDWIDTHSERVICEMODE_TESTER;
         }
 
 
@@ -840,7 +837,7 @@ namespace UIUtils
         {
             List<ZaldeLio.IAccessPointInfoConnected> accessPointInfoList = new List<ZaldeLio.IAccessPointInfoConnected>();
 
-            _zaldeLio.NetworkManager.GetConnectedAccessPointDetailsList(ref accessPointInfoList);
+            _zaldeLio.NetworkManager.GetConnectedAccessPointDetailsList(out accessPointInfoList);
 
             return accessPointInfoList;
         }
@@ -968,14 +965,14 @@ namespace UIUtils
                 switch (myMode)
                 {
                     case MyMultiInterfaceMode.MANUAL:
-                        mode = MultiInterfacePriorityMappingMode.Manual;
+                        mode = MultiInterfacePriorityMappingMode.MULTIINTERFACEPRIORITYMAPPINGMODE_MANUAL;
                         break;
                     case MyMultiInterfaceMode.MAX:
-                        mode = MultiInterfacePriorityMappingMode.Max;
+                        mode = MultiInterfacePriorityMappingMode.MULTIINTERFACEPRIORITYMAPPINGMODE_MAX;
                         break;
                     case MyMultiInterfaceMode.AUTO:
                     default:
-                        mode = MultiInterfacePriorityMappingMode.Auto;
+                        mode = MultiInterfacePriorityMappingMode.MULTIINTERFACEPRIORITYMAPPINGMODE_AUTO_LEGACY;
                         break;
                 }
 
@@ -1321,7 +1318,7 @@ namespace UIUtils
             {
                 if (info.Connected)
                 {
-                    if (info.NetworkInterfaceType.InterfaceType == MibeNo.NetworkInterfaceType_Type.wwan)
+                    if (info.NetworkInterfaceType.InterfaceType == MibeNo.NetworkInterfaceType_Type.NETWORKINTERFACETYPE_TYPE_WIRELESS_LTE)
                     {
                         // A connected WWAN is skipped entirely when failover is 0, so it affects
                         // neither the count nor the WWAN flag.
@@ -1335,8 +1332,8 @@ namespace UIUtils
                         }
                         wwan = true;
                     }
-                    else if ((info.NetworkInterfaceType.InterfaceType & MibeNo.NetworkInterfaceType_Type.wifi) ==
-                        MibeNo.NetworkInterfaceType_Type.wifi)
+                    else if ((info.NetworkInterfaceType.InterfaceType & MibeNo.NetworkInterfaceType_Type.NETWORKINTERFACETYPE_TYPE_WIRELESS) ==
+                        MibeNo.NetworkInterfaceType_Type.NETWORKINTERFACETYPE_TYPE_WIRELESS)
                     {
                         wifi = true;
                     }
@@ -1558,17 +1555,17 @@ namespace UIUtils
             try
             {
                 if ((_zaldeLio != null) && _zaldeLio.ServiceConnected()
-                     && _zaldeLio.MultiInterfaceManager.GetMultiInterfacePriorityMappingMode(ref mode))
+                     && _zaldeLio.MultiInterfaceManager.GetMultiInterfacePriorityMappingMode(out mode))
                 {
                     switch (mode)
                     {
-                        case MultiInterfacePriorityMappingMode.Manual:
+                        case MultiInterfacePriorityMappingMode.MULTIINTERFACEPRIORITYMAPPINGMODE_MANUAL:
                             myRetMode = MyMultiInterfaceMode.MANUAL;
                             break;
-                        case MultiInterfacePriorityMappingMode.Max:
+                        case MultiInterfacePriorityMappingMode.MULTIINTERFACEPRIORITYMAPPINGMODE_MAX:
                             myRetMode = MyMultiInterfaceMode.MAX;
                             break;
-                        case MultiInterfacePriorityMappingMode.Auto:
+                        case MultiInterfacePriorityMappingMode.MULTIINTERFACEPRIORITYMAPPINGMODE_AUTO_LEGACY:
                         default:
                             myRetMode = MyMultiInterfaceMode.AUTO;
                             break;
@@ -1657,7 +1654,7 @@ namespace UIUtils
 
             if (_zaldeLio != null)
             {
-                errorCode = _zaldeLio.ConfigurationManager.GetRunAPSuggestionService(ref enabled)
+                errorCode = _zaldeLio.ConfigurationManager.GetRunAPSuggestionService(out enabled)
                             ? 0
                             : 1;
 
@@ -1926,7 +1923,7 @@ namespace UIUtils
             {
                 try
                 {
-                    success = _zaldeLio.MultiInterfaceManager.MultiInterfaceRoutingObject<IMultiInterfaceRoutingManagerType2>().GetMultiInterfacePriorityRouting(true, ref prioList);
+                    success = _zaldeLio.MultiInterfaceManager.MultiInterfaceRoutingObject<ZaldeLio.IMultiInterfaceRoutingManagerType2>().GetMultiInterfacePriorityRouting(true, out prioList);
                 }
                 catch (Exception e)
                 {
@@ -1964,7 +1961,7 @@ namespace UIUtils
         /// <returns></returns>
         public bool setMultiInterfaceMapping(List<ZaldeLio.IMultiInterfacePriority> prioList)
         {
-            return _zaldeLio.MultiInterfaceManager.MultiInterfaceRoutingObject<IMultiInterfaceRoutingManagerType2>().SetMultiInterfacePriorityRouting(prioList);
+            return _zaldeLio.MultiInterfaceManager.MultiInterfaceRoutingObject<ZaldeLio.IMultiInterfaceRoutingManagerType2>().SetMultiInterfacePriorityRouting(prioList);
         }
 
 
@@ -2060,17 +2057,17 @@ namespace UIUtils
                 return SimpleInterfaceType.UNKNOWN;
             }
 
-            if (info.IsType(MibeNo.NetworkInterfaceType_Type.wifi))
+            if (info.IsType(MibeNo.NetworkInterfaceType_Type.NETWORKINTERFACETYPE_TYPE_WIRELESS))
             {
                 return SimpleInterfaceType.WIFI;
             }
 
-            if (info.IsType(MibeNo.NetworkInterfaceType_Type.ethernet))
+            if (info.IsType(MibeNo.NetworkInterfaceType_Type.NETWORKINTERFACETYPE_TYPE_WIRED))
             {
                 return SimpleInterfaceType.ETHERNET;
             }
 
-            if (info.IsType(MibeNo.NetworkInterfaceType_Type.wwan))
+            if (info.IsType(MibeNo.NetworkInterfaceType_Type.NETWORKINTERFACETYPE_TYPE_WIRELESS_LTE))
             {
                 return SimpleInterfaceType.WWAN;
             }
@@ -2215,7 +2212,7 @@ namespace UIUtils
             }
         }
 
-        const string VPRO_PATH = @"SYSTEM\CurrentControlSet\Services\Intel Connectivity Network Service\Parameters";
+        internal const string VPRO_PATH = @"SYSTEM\CurrentControlSet\Services\Intel Connectivity Network Service\Parameters";
         public int GetUISkinConfigAttribute(int DefaultIndex)
         {
             Int32 errorCode = 0;
@@ -2313,7 +2310,7 @@ namespace UIUtils
 
             if ((_zaldeLio != null) && (_zaldeLio.ServiceConnected()))
             {
-                bSuccess = _zaldeLio.GroupBoostManager.GetBoostedGroupActiveStastics(ref cnt, ref allocatedMemory);
+                bSuccess = _zaldeLio.GroupBoostManager.GetBoostedGroupActiveStastics(out cnt, out allocatedMemory);
             }
 
             string status = bSuccess ? "" : "ERROR: ";
@@ -2327,12 +2324,12 @@ namespace UIUtils
         /// </summary>
         public GroupBoostState GetGameFastState()
         {
-            GroupBoostState state = GroupBoostState.Disabled;
+            GroupBoostState state = GroupBoostState.GROUPBOOSTSTATE_DISABLED;
             bool bSuccess = false;
 
             if ((_zaldeLio != null) && (_zaldeLio.ServiceConnected()))
             {
-                bSuccess = _zaldeLio.GroupBoostManager.GetGroupBoostEnabledState(ref state);
+                bSuccess = _zaldeLio.GroupBoostManager.GetGroupBoostEnabledState(out state);
             }
 
             string status = bSuccess ? "" : "ERROR: ";

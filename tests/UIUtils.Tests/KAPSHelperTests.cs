@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ConnectServiceStub;
+using Xunit;
+
+namespace UIUtils.Tests
+{
+    /// <summary>
+    /// KAPSHelper as the app builds it: EvlaVan's client on the connect-service stand-in, which
+    /// listens on the pipe named by KAPS_PIPE_NAME.
+    /// </summary>
+    public class KAPSHelperTests : IDisposable
+    {
+        private readonly ConnectService _service;
+        private readonly KAPSHelper _kaps;
+        private readonly List<NotificationInfo> _events = new List<NotificationInfo>();
+
+        public KAPSHelperTests()
+        {
+            string pipe = "uiutils-kaps-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable(ConnectService.PipeNameSetting, pipe);
+            _service = new ConnectService(pipe);
+            _service.Start();
+            _kaps = new KAPSHelper();
+            _kaps.KAPSEvent += (s, ni) => _events.Add(ni);
+        }
+
+        public void Dispose()
+        {
+            _service.Dispose();
+        }
+
+        [Fact]
+        public void ServiceChecksAndFlagsGoThroughTheService()
+        {
+            Assert.True(_kaps.isServiceRunning());
+            Assert.True(_kaps.IsPipeRunning());
+            Assert.True(_kaps.isKAPSEnabled());
+            Assert.False(_kaps.isWifiDisabled());
+
+            _service.SetValue("VPNFound", "1", false);
+            Assert.True(_kaps.isVPNInhibited());
+            _kaps.setIgnoreVPN(true);
+            Assert.True(_kaps.getIgnoreVPN());
+            Assert.False(_kaps.isVPNInhibited());
+
+            _kaps.setACMCorpEnabled(true);
+            Assert.True(_kaps.isACMCorpEnabled());
+            _kaps.setAutoConnect(true);
+            Assert.True(_kaps.getAutoConnect());
+
+            _kaps.ResetServiceDefaults();
+            Assert.False(_kaps.getAutoConnect());
+            Assert.False(_kaps.getIgnoreVPN());
+        }
+
+        [Fact]
+        public void ConnectingReachesTheServiceAndStaticInterfacesLeaveWifiOut()
+        {
+            Assert.Equal("disconnected", _kaps.getConnectStatus());
+            Assert.Empty(_kaps.getAPs());
+            Assert.Equal(NotificationType.CLEAR_PHYMISMATCH, Assert.Single(_events).type);
+
+            Assert.True(_kaps.ConnectToAP(new APInfo("HomeNet", "", "", "", "", "", true, "", "")));
+            Assert.Equal("connected", _kaps.getConnectStatus());
+            Assert.True(_kaps.getMaxLinkRate() > 0);
+
+            List<IfaceInfo> scores = _kaps.getInterfaceScores();
+            List<APInfo> statics = _kaps.GetStaticIFs();
+            Assert.Equal(scores.Count(x => x.connected && x.ifType != 'G'), statics.Count);
+            IfaceInfo wired = scores.Single(x => x.adapter_Description.Contains("Ethernet"));
+            Assert.Equal(wired.score, statics.Single(x => x.BSSID == wired.mac).dscore);
+        }
+
+        [Fact]
+        public void WithoutAClientEveryCheckIsFalseAndNothingThrows()
+        {
+            KAPSHelper kaps = new KAPSHelper((EvlaVan.IIntelConnect)null);
+            Assert.False(kaps.isServiceRunning());
+            Assert.False(kaps.IsPipeRunning());
+            kaps.setIgnoreVPN(true);
+            Assert.False(kaps.getIgnoreVPN());
+            Assert.Empty(kaps.getAPs());
+            Assert.Empty(kaps.GetStaticIFs());
+            Assert.Equal("", kaps.getConnectStatus());
+        }
+    }
+}
