@@ -59,6 +59,14 @@ namespace ICPSCMDUtil
             {
                 throw new ArgumentNullException("Service helper value is null.");
             }
+
+            // The VR commands go through UIUtils.ServiceHelper.VRModeMobileHotspot; hand it this
+            // logic when that helper created none.
+            if (global::UIUtils.ServiceHelper.VRModeMobileHotspot == null)
+            {
+                _vrModeMobileHotspotLogic.Initialize(GetKillerNetworkService());
+                global::UIUtils.ServiceHelper.VRModeMobileHotspot = _vrModeMobileHotspotLogic;
+            }
         }
 
         public bool GetKAPSEnabled()
@@ -558,7 +566,7 @@ namespace ICPSCMDUtil
                     // turning Display Games off is always allowed in that case.
                     GetPrioritization(out ModeID? initialPrioMode);
 
-                    if (initialPrioMode.HasValue && initialPrioMode.Value == ModeID.games)
+                    if (initialPrioMode.HasValue && initialPrioMode.Value == ModeID.GAME)
                     {
                         ICPSCMDLog.LogInfo($"SetDisplayGames - Unable to switch off display games as boosted prioritization mode is games");
                         // The message is replaced rather than appended to, so the user sees only
@@ -615,7 +623,7 @@ namespace ICPSCMDUtil
 
                             // A domain and a process that lower-case to the same key share one map
                             // slot; whichever comes first is kept, unless it is inactive.
-                            if (pd.Type == ProcessDomainType.PD_DOMAIN)
+                            if (pd.Type == ProcessDomainType.eDomain)
                             {
                                 if (!processDomainMap.ContainsKey(lowerPDName))
                                 {
@@ -631,7 +639,7 @@ namespace ICPSCMDUtil
                                 }
                             }
 
-                            if (pd.Type == ProcessDomainType.PD_PROCESS)
+                            if (pd.Type == ProcessDomainType.eProcess)
                             {
                                 // LastIndexOf returns -1 when there is no backslash, so +1 gives 0
                                 // and the whole name is kept.
@@ -691,7 +699,7 @@ namespace ICPSCMDUtil
                 if (isDomain.HasValue)
                 {
                     ProcessDomainType pdType = isDomain.Value ?
-                        ProcessDomainType.PD_DOMAIN : ProcessDomainType.PD_PROCESS;
+                        ProcessDomainType.eDomain : ProcessDomainType.eProcess;
                     ruleToAdd = ProcessDomainInfoFactory.CreateProcessDomainInfo(ruleInfo[0], "UserDefined", pdType);
                     ruleToAdd.Priority = int.Parse(ruleInfo[1]);
                     // The same value ruleInfo[2] is used for both the upload and the download
@@ -1009,16 +1017,16 @@ namespace ICPSCMDUtil
 
                     // SetACM() call is not needed - this is called in toggle prioritization for on/off cases:
                     // If user is trying to enable prioritization, set the ACM mode to auto if mode is defaults or games mode
-                    if (prioMode != ModeID.defaults && initialACMMode != MyMultiInterfaceMode.Auto)
+                    if (prioMode != ModeID.DEFAULT && initialACMMode != MyMultiInterfaceMode.AUTO)
                     {
                         ICPSCMDLog.LogInfo($"SetPrioritization - SET ACM to Auto if prioritization mode is not auto");
-                        SetACMMode(MyMultiInterfaceMode.Auto);
+                        SetACMMode(MyMultiInterfaceMode.AUTO);
                         isACMAutoModeProcessed = true;
                     }
 
                     // The games check runs after ACM may already have been set to Auto and
                     // prioritisation toggled; the catch is what undoes those changes.
-                    if (prioMode == ModeID.games && HideGames())
+                    if (prioMode == ModeID.GAME && HideGames())
                     {
                         if (_uiUtilServiceHelper.isVPro())
                         {
@@ -1067,7 +1075,7 @@ namespace ICPSCMDUtil
 
             // Manual ACM data is shown only when ACM is on and its mode is Manual. The mode is
             // checked first, and each getter can throw a plain Exception here that is not wrapped.
-            if (GetACMMode() != MyMultiInterfaceMode.Manual || !(GetACMEnabled()))
+            if (GetACMMode() != MyMultiInterfaceMode.MANUAL || !(GetACMEnabled()))
             {
                 ICPSCMDLog.LogError($"GetMultiInterfacePriorities - Unable to display manual acm configuration as acm is off or acm mode is not 'Manual'. Try command after setting ACM mode to Manual using 'Set ManualACM' command");
                 throw new CommandFailureException($"Unable to display manual acm configuration as acm is off or acm mode is not 'Manual'. Try command after setting ACM mode to Manual using 'Set ManualACM' command");
@@ -1135,13 +1143,13 @@ namespace ICPSCMDUtil
 
                 // This forces ACM on and sets Manual mode before the mapping is saved. It throws
                 // when fewer than two interfaces are connected, before anything has changed.
-                SetACMCommonFunctionality(true, MyMultiInterfaceMode.Manual, genericMessage, out bool not_used);     // output param not used
+                SetACMCommonFunctionality(true, MyMultiInterfaceMode.MANUAL, genericMessage, out bool not_used);     // output param not used
 
                 // Manual ACM requires prioritisation mode defaults, so any other mode is reset,
                 // and the caller is told through isPrioDefaultModeSet.
-                if (initialPrioMode.HasValue && initialPrioMode.Value != ModeID.defaults)
+                if (initialPrioMode.HasValue && initialPrioMode.Value != ModeID.DEFAULT)
                 {
-                    SetPrioMode(ModeID.defaults);
+                    SetPrioMode(ModeID.DEFAULT);
                     isPrioDefaultModeSet = true;
                 }
 
