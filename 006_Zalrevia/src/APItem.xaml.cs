@@ -90,6 +90,8 @@ namespace Zalrevia
 
         public void setHighContrast(bool isHighContrast)
         {
+            // The row's score bar follows the same contrast change.
+            score_bar._helper_HighContrastChanged(this, isHighContrast);
             try
             {
                 if (isHighContrast)

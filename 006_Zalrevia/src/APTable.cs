@@ -220,8 +220,6 @@ namespace Zalrevia
                                         }
                                         else
                                         {
-                                            // Note the argument order here differs from the child
-                                            // construction in the new-group branch below.
                                             apchild = new APItem(bssiditem.data, connectclick, collapseChanged, false, _isHighContrast, _bShowBSSID, false);
                                             apchild.setAsChild();
                                             filteredColl.Insert(index, apchild);
@@ -250,7 +248,7 @@ namespace Zalrevia
                                 {
                                     foreach (var bssiditem in ssiditem.childList.Where(x => !x.isCollapsed))
                                     {
-                                        var childitem = new APItem(bssiditem.data, connectclick, collapseChanged, _isHighContrast, _bShowBSSID, false, false);
+                                        var childitem = new APItem(bssiditem.data, connectclick, collapseChanged, false, _isHighContrast, _bShowBSSID, false);
                                         childitem.setAsChild();
                                         filteredColl.Insert(index, childitem);
                                         ++index;

@@ -81,8 +81,8 @@ namespace Zalrevia
 				else
 				{
 					logger.SendInfo("Got funky Category -- " + categoryString);
-					// Unknown category strings map to _NotConnected instead of throwing.
-					categoryID = (ServiceHelper.CategoryID)(ServiceHelper.CategoryID._NotConnected);
+					// Unknown category strings map to NONE instead of throwing.
+					categoryID = (ServiceHelper.CategoryID)(ServiceHelper.CategoryID.NONE);
 				}
 				categoryStr = categoryString;
 			}

@@ -1,7 +1,6 @@
 using Microsoft.Toolkit.Uwp.Notifications;
 using UIUtils;
 using AnalyticsDataAccess;
-using RNService; // glst
 using System;
 using System.Data;
 using System.Linq;
@@ -23,7 +22,7 @@ namespace Zalrevia
 {
     public partial class App : System.Windows.Application
     {
-        public static UI_BOOT_STATE BootState = UI_BOOT_STATE.UNCHECKED; // used to remember what mode we started in
+        public static UI_BOOT_STATE BootState = UI_BOOT_STATE.NOT_SET; // used to remember what mode we started in
         private MainWindow _curWindow = null;
         private ICMWindow _icmWindow = null;
         private bool _isICMMode = false;
@@ -50,9 +49,9 @@ namespace Zalrevia
 
         private void AppStartup(object sender, StartupEventArgs e)
         {
-            StaticLogger.eTWForPDHS.SendInfo(UIStateMessage.APPLICATION_STARTED);
+            StaticLogger.eTWForPDHS.SendInfo(UIStateMessage.Opened);
 
-            if (e.Args.Contains("-toast"))
+            if (e.Args.Contains("-ToastActivated"))
             {
                 StaticLogger.logger.SendInfo("[ICPS.exe] Toast Activated!!");
             }
@@ -113,7 +112,7 @@ namespace Zalrevia
 
             if (isMinimizedStart)
             {
-                BootState = UI_BOOT_STATE.FROM_AUTORUN;
+                BootState = UI_BOOT_STATE.AUTO;
                 try
                 {
                     if (!(_isICMMode))
@@ -151,7 +150,7 @@ namespace Zalrevia
             }
             else
             {
-                BootState = UI_BOOT_STATE.FROM_ICON;
+                BootState = UI_BOOT_STATE.MANUAL;
                 try
                 {
                     if (!(_isICMMode))

@@ -81,26 +81,26 @@ namespace Zalrevia
                 this.lblMode.Visibility = Visibility.Hidden;
 				switch (app.categoryID)
 				{
-                    case UIUtils.ServiceHelper.CategoryID.GAMING:
+                    case UIUtils.ServiceHelper.CategoryID.GAMES:
                         {
                             this.icoGame.Visibility = Visibility.Visible;
                             _CatName = StringDB.Gaming;
                             break;
                         }
-                    // DOWNLOAD2 and DOWNLOAD share the same icon and category name.
-                    case UIUtils.ServiceHelper.CategoryID.DOWNLOAD2:
+                    // WEBDOWNLOAD and DOWNLOAD share the same icon and category name.
+                    case UIUtils.ServiceHelper.CategoryID.WEBDOWNLOAD:
                         {
                             this.icoDownload.Visibility = Visibility.Visible;
                             _CatName = StringDB.Downloads;
                             break;
                         }
-                    case UIUtils.ServiceHelper.CategoryID.PROD:
+                    case UIUtils.ServiceHelper.CategoryID.DEFAULT:
                         {
                             this.icoProd.Visibility = Visibility.Visible;
                             _CatName = StringDB.Productivity;
                             break;
                         }
-                    case UIUtils.ServiceHelper.CategoryID.VOICE:
+                    case UIUtils.ServiceHelper.CategoryID.REALTIME:
                         {
                             this.icoVoice.Visibility = Visibility.Visible;
                             _CatName = StringDB.VoiceVideo;

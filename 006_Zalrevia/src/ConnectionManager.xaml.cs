@@ -9,7 +9,6 @@ using System.Windows.Media;
 using MibeNo;
 using ZaldeLio;
 using UIUtils;
-using MibeDor;
 
 namespace Zalrevia
 {
@@ -93,7 +92,7 @@ namespace Zalrevia
             int retCode = 0;
             // The return value alone decides whether the gaming row is hidden. A nonzero retCode
             // is only logged.
-            if (_helper.HideGames(ref retCode) == true)
+            if (_helper.HideGames(out retCode) == true)
             {
                 _vpro = true;
                 // Setting the row height to zero removes the gaming row's space, and collapsing
@@ -248,7 +247,7 @@ namespace Zalrevia
             int ret = 0;
             try
             {
-                _prioList = _helper.getMultiInterfaceMapping(ref ret);
+                _prioList = _helper.getMultiInterfaceMapping(out ret);
 
                 _prioInfoList.Clear();
                 var intCount = _helper.numOfConnectedInterfaces();
@@ -506,27 +505,27 @@ namespace Zalrevia
 
             }
             // Add Tracking for Change Priority Settings (conn mgr)
-            ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(ETW_EventSourceUserExperienceDataEvents.ApplyPrioritySettings,
-                    ETW_EventSourceUserExperienceDataDetailedActions.ChangePrioritySettings,
-                    ETW_EventSourceUserExperienceDataFeatures.ConnectionManagerDownload,
+            ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData((int)ICPSUX.UserExperienceData.SourceLocation.ACM,
+                    (int)ICPSUX.UserExperienceData.Event.Modified,
+                    (int)ICPSUX.UserExperienceData.EventQualifier.ModeDL,
                     _DLInterfaceOld,
                     _DLInterface);
             // Add Tracking for Change Priority Settings (conn mgr)
-            ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(ETW_EventSourceUserExperienceDataEvents.ApplyPrioritySettings,
-                    ETW_EventSourceUserExperienceDataDetailedActions.ChangePrioritySettings,
-                    ETW_EventSourceUserExperienceDataFeatures.ConnectionManagerGaming,
+            ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData((int)ICPSUX.UserExperienceData.SourceLocation.ACM,
+                    (int)ICPSUX.UserExperienceData.Event.Modified,
+                    (int)ICPSUX.UserExperienceData.EventQualifier.ModeGaming,
                     _GameInterfaceOld,
                     _GameInterface);
             // Add Tracking for Change Priority Settings (conn mgr)
-            ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(ETW_EventSourceUserExperienceDataEvents.ApplyPrioritySettings,
-                    ETW_EventSourceUserExperienceDataDetailedActions.ChangePrioritySettings,
-                    ETW_EventSourceUserExperienceDataFeatures.ConnectionManagerProduction,
+            ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData((int)ICPSUX.UserExperienceData.SourceLocation.ACM,
+                    (int)ICPSUX.UserExperienceData.Event.Modified,
+                    (int)ICPSUX.UserExperienceData.EventQualifier.ModeProd,
                     _ProdInterfaceOld,
                     _ProdInterface);
             // Add Tracking for Change Priority Settings (conn mgr)
-            ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(ETW_EventSourceUserExperienceDataEvents.ApplyPrioritySettings,
-                    ETW_EventSourceUserExperienceDataDetailedActions.ChangePrioritySettings,
-                    ETW_EventSourceUserExperienceDataFeatures.ConnectionManagerVoice,
+            ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData((int)ICPSUX.UserExperienceData.SourceLocation.ACM,
+                    (int)ICPSUX.UserExperienceData.Event.Modified,
+                    (int)ICPSUX.UserExperienceData.EventQualifier.ModeVoice,
                     _VoiceInterfaceOld,
                     _VoiceInterface);
             // ApplyClicked tells the host that a mapping was sent. It stays true even if part of

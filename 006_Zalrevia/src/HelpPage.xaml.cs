@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using Zalrevia.DeviceInfo;
-using Zalrevia.WPF;
 using UIUtils;
 using System.Globalization;
 using System.Windows.Media;
@@ -44,6 +42,7 @@ namespace Zalrevia
             txtboxUp.Text = ServiceHelper.BitsPerSecondToMegaBitsPerSecond(uploadBandwidth).ToString("0.00");
             isAutoBWOn = _helper.isDynamicBWTestingEnabled();
             ckbxAutoBandwidth.IsChecked = isAutoBWOn;
+            handleUserChangesStatus();
         }
 
         /// <summary>
@@ -53,7 +52,7 @@ namespace Zalrevia
         /// </summary>
         private void handleUserChangesStatus()
         {
-            bool tmpChangesEnabled = ServiceHelper.GetConfigAttributeBool("EnableUserChanges");
+            bool tmpChangesEnabled = ServiceHelper.GetConfigAttributeBool("EnableUserChanges", true);
             if (tmpChangesEnabled != _isUserChangesEnabled)
             {
                 StaticLogger.logger.SendInfo("EnableUserChanges has changed to " + tmpChangesEnabled + ", changing UI accordingly");

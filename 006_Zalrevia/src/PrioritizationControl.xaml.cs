@@ -1,6 +1,4 @@
-using MibeDor;
 using Microsoft.Win32;
-using RNUtils;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -114,7 +112,7 @@ namespace Zalrevia
 					// until the next forced refresh or user action.
 					if (enabled && allowed)
 					{
-						if (_helper.getCurrentCatMode() == ServiceHelper.ModeID.Auto)
+						if (_helper.getCurrentCatMode() == ServiceHelper.ModeID.DEFAULT)
 						{
 							UsageGrid.Visibility = Visibility.Hidden;
 						}
@@ -222,7 +220,7 @@ namespace Zalrevia
 				bool enabled = ServiceHelper.GetConfigAttributeBool("DataUsageEnabled", true);
 				bool allowed = _helper.isBWCEnabled();
 				if (enabled && allowed) {
-					if (_helper.getCurrentCatMode() == ServiceHelper.ModeID.Auto)
+					if (_helper.getCurrentCatMode() == ServiceHelper.ModeID.DEFAULT)
 					{
 						UsageGrid.Visibility = Visibility.Hidden;
 					}
@@ -282,7 +280,7 @@ namespace Zalrevia
 		{
 			if (usageNeedsUpdate)
 			{
-				if (_helper.getCurrentCatMode() == ServiceHelper.ModeID.Auto)
+				if (_helper.getCurrentCatMode() == ServiceHelper.ModeID.DEFAULT)
 				{
 					gridTopBoosted.Visibility = Visibility.Hidden;
 				}
@@ -310,10 +308,10 @@ namespace Zalrevia
 			{
 				_modeupdate = true;
 
-				btnVoiceVideo.IsChecked = mode == ServiceHelper.ModeID.VoiceVideo;
-				btnGaming.IsChecked = mode == ServiceHelper.ModeID.Gaming;
-				btnProductivity.IsChecked = mode == ServiceHelper.ModeID.Productivity;
-				btnStreaming.IsChecked = mode == ServiceHelper.ModeID.Streaming;
+				btnVoiceVideo.IsChecked = mode == ServiceHelper.ModeID.VOICE;
+				btnGaming.IsChecked = mode == ServiceHelper.ModeID.GAME;
+				btnProductivity.IsChecked = mode == ServiceHelper.ModeID.PROD;
+				btnStreaming.IsChecked = mode == ServiceHelper.ModeID.STREAM;
 				btnAI.IsChecked = mode == ServiceHelper.ModeID.AI;
 
 				// _currentMode is updated before listeners run, so PrioModeChanged handlers can
@@ -342,7 +340,7 @@ namespace Zalrevia
 			{
 				this.icoProdSelected.Visibility = Visibility.Visible;
 
-				activateMode(ServiceHelper.ModeID.Productivity);
+				activateMode(ServiceHelper.ModeID.PROD);
 				// track the user experience data
 				ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(1, 3, 21);
 			}
@@ -355,7 +353,7 @@ namespace Zalrevia
 			{
 				this.icoStreamingSelected.Visibility = Visibility.Visible;
 
-				activateMode(ServiceHelper.ModeID.Streaming);
+				activateMode(ServiceHelper.ModeID.STREAM);
 				// track the user experience data
 				ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(1, 5, 2);
 			}
@@ -366,7 +364,7 @@ namespace Zalrevia
 			if (_initdone)
 			{
 				this.icoGamingSelected.Visibility = Visibility.Visible;
-				activateMode(ServiceHelper.ModeID.Gaming);
+				activateMode(ServiceHelper.ModeID.GAME);
 				// track the user experience data
 				ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(1, 5, 3);
 			}
@@ -378,7 +376,7 @@ namespace Zalrevia
 			if (_initdone)
 			{
 				this.icoVoiceSelected.Visibility = Visibility.Visible;
-				activateMode(ServiceHelper.ModeID.VoiceVideo);
+				activateMode(ServiceHelper.ModeID.VOICE);
 				// track the user experience data
 				ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(1, 5, 4);
 			}
@@ -407,7 +405,7 @@ namespace Zalrevia
 		private void BtnVoiceVideo_Unchecked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (!_modeupdate)
-				activateMode(ServiceHelper.ModeID.Auto);
+				activateMode(ServiceHelper.ModeID.DEFAULT);
 
 			this.icoVoiceSelected.Visibility = Visibility.Hidden;
 
@@ -418,7 +416,7 @@ namespace Zalrevia
 		private void BtnGaming_Unchecked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (!_modeupdate)
-				activateMode(ServiceHelper.ModeID.Auto);
+				activateMode(ServiceHelper.ModeID.DEFAULT);
 			this.icoGamingSelected.Visibility = Visibility.Hidden;
 			// track the user experience data
 			ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(1, 6, 3);
@@ -427,7 +425,7 @@ namespace Zalrevia
 		private void BtnStreaming_Unchecked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (!_modeupdate)
-				activateMode(ServiceHelper.ModeID.Auto);
+				activateMode(ServiceHelper.ModeID.DEFAULT);
 			this.icoStreamingSelected.Visibility = Visibility.Hidden;
 			// track the user experience data
 			ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(1, 6, 2);
@@ -436,7 +434,7 @@ namespace Zalrevia
 		private void BtnProductivity_Unchecked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (!_modeupdate)
-				activateMode(ServiceHelper.ModeID.Auto);
+				activateMode(ServiceHelper.ModeID.DEFAULT);
 			this.icoProdSelected.Visibility = Visibility.Hidden;
 			// track the user experience data
 			ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(1, 6, 1);
@@ -445,7 +443,7 @@ namespace Zalrevia
 		private void BtnAI_Unchecked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (!_modeupdate)
-				activateMode(ServiceHelper.ModeID.Auto);
+				activateMode(ServiceHelper.ModeID.DEFAULT);
 			this.icoAISelected.Visibility = Visibility.Hidden;
 			// track the user experience data
 			ICPSUX.ETW_EventSourceUserExperienceData.Default.TrackUserExperienceData(1, 6, 54);

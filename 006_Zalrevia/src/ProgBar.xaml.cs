@@ -57,7 +57,7 @@ namespace Zalrevia
 
 
         //event handler for high contrast changes
-        void _helper_HighContrastChanged(object sender, bool bOn)
+        internal void _helper_HighContrastChanged(object sender, bool bOn)
         {
             setHighContrast(bOn);
         }

@@ -313,12 +313,9 @@ namespace Zalrevia
             }
             else if (ieColl.Count > 1)
             {
-                // The event placeholder is stored in TypeToIE, so this check against TypeToRec
-                // does not find it; the removal from ieColl below is what takes it off the
-                // display.
-                if (TypeToRec.ContainsKey(NotificationType.NoIntelEvents))
+                if (TypeToIE.ContainsKey(NotificationType.NoIntelEvents))
                 {
-                    TypeToRec.Remove(NotificationType.NoIntelEvents);
+                    TypeToIE.Remove(NotificationType.NoIntelEvents);
                     _TypeToUpdate.Remove(NotificationType.NoIntelEvents);
                 }
                 intelEvent = ieColl.Where(x => x.info.type == NotificationType.NoIntelEvents).FirstOrDefault();

@@ -118,12 +118,9 @@ namespace Zalrevia
         public double AIMbValue { get; set; }
 
 
-        /// <summary>
-        /// Only the first five categories are fed into the axis maximum.
-        /// </summary>
         public TrafficByCategoryData(double VoiceVideo, double Gaming, double Streaming, double Productivity, double Downloads, double AI)
         {
-            var data = new System.Collections.Generic.List<double>() { VoiceVideo, Gaming, Streaming, Productivity, Downloads};
+            var data = new System.Collections.Generic.List<double>() { VoiceVideo, Gaming, Streaming, Productivity, Downloads, AI };
             // The cast to ulong drops any fraction before rounding up.
             MaxYAxis = NormalizeMB.NormalizeMBData((ulong) System.Linq.Enumerable.Max(data));
 

@@ -23,7 +23,6 @@ using System.Security.Principal;
 using Windows.Devices.Bluetooth;
 using System.Runtime.CompilerServices;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
-using RNService;
 using System.Windows.Controls;
 using Windows.Devices.WiFiDirect;
 using Windows.Devices.Display.Core;
@@ -44,7 +43,7 @@ namespace Zalrevia
         {
             PhyToString = new Dictionary<PhyType, string>()
             {
-                [PhyType.Unknown] = "Unknown",
+                [PhyType.UNDEFINED] = "Unknown",
                 [PhyType.A] = "802.11A",
                 [PhyType.B] = "802.11B",
                 [PhyType.G] = "802.11G",
@@ -688,7 +687,7 @@ namespace Zalrevia
         {
             getCatList();
             ServiceHelper.ModeID mode = default;
-            ServiceHelper.ModeID val = getSavedCategoryMode(ref mode);
+            ServiceHelper.ModeID val = getSavedCategoryMode(out mode);
             if (mode != val)
             {
                 setMode(val);

@@ -395,14 +395,15 @@ namespace Zalrevia
             {
                 top15Coll.Add(new AppItem(null, isFirst, true, _isHighContrast));
             }
-            double healthMB = GetUsageMB(ServiceHelper.CategoryID.SAFETY, isDaySelected);
-            double socialMB = GetUsageMB(ServiceHelper.CategoryID.SOCIAL, isDaySelected);
-            double videoMB = GetUsageMB(ServiceHelper.CategoryID.VIDEO_MUSIC, isDaySelected);
-            double gamingMB = GetUsageMB(ServiceHelper.CategoryID.GAMING, isDaySelected);
+            double aiMB = GetUsageMB(ServiceHelper.CategoryID.AI, isDaySelected);
+            double voiceMB = GetUsageMB(ServiceHelper.CategoryID.REALTIME, isDaySelected);
+            double streamingMB = GetUsageMB(ServiceHelper.CategoryID.STREAMING, isDaySelected);
+            double gamingMB = GetUsageMB(ServiceHelper.CategoryID.GAMES, isDaySelected);
             // Cloud and web downloads are shown as one figure.
-            double cloudMB = GetUsageMB(ServiceHelper.CategoryID.CLOUD, isDaySelected) + GetUsageMB(ServiceHelper.CategoryID.WEB, isDaySelected);
-            double otherMB = GetUsageMB(ServiceHelper.CategoryID.UNCATEGORIZED, isDaySelected);
-            trafficByCat = new TrafficByCategoryData(healthMB, socialMB, videoMB, gamingMB, cloudMB, otherMB);
+            double downloadMB = GetUsageMB(ServiceHelper.CategoryID.DOWNLOAD, isDaySelected) + GetUsageMB(ServiceHelper.CategoryID.WEBDOWNLOAD, isDaySelected);
+            // Productivity mode boosts the Default category (ServiceHelper.ModeToBoostedCat).
+            double productivityMB = GetUsageMB(ServiceHelper.CategoryID.DEFAULT, isDaySelected);
+            trafficByCat = new TrafficByCategoryData(voiceMB, gamingMB, streamingMB, productivityMB, downloadMB, aiMB);
         }
 
         /// <summary>
@@ -446,16 +447,16 @@ namespace Zalrevia
         /// match uses Contains, so a name that is a substring of another existing name also matches
         /// it.
         /// </summary>
-        private void updatecatlist(string catName, double bandWidth, List<CategoryData> tmpCat, bool isDay)
+        private void updatecatlist(string catName, decimal bandWidth, List<CategoryData> tmpCat, bool isDay)
         {
             CategoryData tmpCatObject = tmpCat.FirstOrDefault(i => i.CategoryStr.Contains(catName) && i.IsDay == isDay);
             if (tmpCatObject == null)
             {
-                catlist.Add(new CategoryData(catName, isDay, bandWidth));
+                catlist.Add(new CategoryData(catName, isDay, (double)bandWidth));
             }
             else
             {
-                tmpCatObject.DownloadMB += bandWidth;
+                tmpCatObject.DownloadMB += (double)bandWidth;
             }
         }
 
@@ -473,7 +474,7 @@ namespace Zalrevia
                 else
                 {
                     StaticLogger.logger.SendInfo("Got funky Category -- " + cat.CategoryStr);
-                    cid = ServiceHelper.CategoryID.UNCATEGORIZED;
+                    cid = ServiceHelper.CategoryID.DEFAULT;
                 }
 
                 int catId = (int)cid;

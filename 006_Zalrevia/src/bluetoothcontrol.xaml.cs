@@ -1,5 +1,4 @@
 using AnalyticsDataAccess;
-using Zalrevia.Model.Types;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
@@ -10,7 +9,6 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection.Emit;
 using System.Runtime.InteropServices;
-using System.Runtime.WindowsRuntime;
 using System.Security.AccessControl;
 using System.Windows;
 using System.Windows.Controls;

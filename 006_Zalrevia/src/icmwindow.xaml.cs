@@ -72,6 +72,8 @@ namespace Zalrevia
         public ICMWindow(bool startMinimized = false)
         {
             InitializeComponent();
+            // App's single-instance check finds the running window by this title.
+            Title = StringDB.ICMTitle_NoTranslation;
             
             // IPC setup for inter-process communication with TrayApp and second instance detection
             _ipcHelper = new UIUtils.IpcMessageHelper(this);
@@ -122,14 +124,17 @@ namespace Zalrevia
             // Adjust top margin of PrioControl, which disappears above the window chrome without it
             PrioControl.PrioGrid.Margin = new Thickness(0, 0, 0, 0);
             PrioControl.PrioModeChanged += new PrioritizationControl.PrioModeChangedHandler(PrioControl_PrioModeChanged);
+            PrioControl.PrioUsageWeekChanged += PrioControl_PrioUsageWeekChanged;
 
             UsageDetailControl.setupControl(_helper, _usage);
+            UsageDetailControl.UsageWeekChanged += UsageDetailControl_UsageWeekChanged;
             settingsControl.setupControl(_helper, true);
 
             // Register control changed event handlers for X support
             settingsControl.PrioEnabledChanged += new SettingsControl.X_EnabledChangedHandler(Control_PrioEnabledChanged);
             settingsControl.UsageDetailsEnabledChanged += new SettingsControl.X_EnabledChangedHandler(Control_UsageDetailsEnabledChanged);
 
+            this.helpTextControl.setupControl(_helper);
             this.helpTextControl.setIsICM(true);
 
             initFromSettings();
@@ -147,6 +152,7 @@ namespace Zalrevia
 
             this.UsageDetailControl.listTopAll.ItemsSource = _usage.topAllColl;
             this.PrioControl.listTopBoosted.ItemsSource = _usage.topBoostColl;
+            this.UsageDetailControl.listIntelEvents.ItemsSource = _recTable.ieColl;
 
             // If boot-started, start thread only if toast are enabled, and not called back for settings update
             if (!_helper.bIsIdle) {
@@ -245,7 +251,7 @@ namespace Zalrevia
                     // Programmatic or failed toggles leave it as it is.
                     if (!enabled && bSuccess && isUserClick)
                     {
-                        AlririoLightEffect.UpdateBootState(UI_BOOT_STATE.UI_BOOT_STATE_BWCOFF);
+                        AlririoLightEffect.UpdateBootState(UI_BOOT_STATE.AUTO_MANUAL);
                     }
                     
                     PrioControl.icons_change(enabled);
@@ -300,6 +306,21 @@ namespace Zalrevia
         void PrioControl_PrioModeChanged(object sender, ServiceHelper.ModeID mode)
         {
             activatePrioMode(mode);
+        }
+
+        /// <summary>
+        /// The Day/Week choice is one setting, so each screen's toggle follows the other's.
+        /// </summary>
+        private void PrioControl_PrioUsageWeekChanged(object sender, bool isDay)
+        {
+            this.UsageDetailControl.btnUsageDay.IsChecked = isDay;
+            this.UsageDetailControl.btnUsageWeek.IsChecked = !isDay;
+        }
+
+        private void UsageDetailControl_UsageWeekChanged(object sender, bool isDay)
+        {
+            this.PrioControl.btnUsageDay.IsChecked = isDay;
+            this.PrioControl.btnUsageWeek.IsChecked = !isDay;
         }
 
         private void setupHotkey()
@@ -393,7 +414,7 @@ namespace Zalrevia
             {
                 switch (mode)
                 {
-                    case ServiceHelper.ModeID.MODE_GAMING:
+                    case ServiceHelper.ModeID.GAME:
                         // Before init finishes, the unchecked button is expected, so the mode is
                         // logged as externally changed only after init.
                         if(_initdone && PrioControl.btnGaming.IsChecked == false)
@@ -401,32 +422,32 @@ namespace Zalrevia
                         PrioControl.btnGaming.IsChecked = true;
                         break;
 
-                    case ServiceHelper.ModeID.MODE_STREAMING:
+                    case ServiceHelper.ModeID.STREAM:
                         if(_initdone && PrioControl.btnStreaming.IsChecked == false)
                             UIUtils.StaticLogger.logger.SendVerbose("Mode changed outside of App");
                         
                         PrioControl.btnStreaming.IsChecked = true;
                         break;
 
-                    case ServiceHelper.ModeID.MODE_COLLABORATION:
+                    case ServiceHelper.ModeID.VOICE:
                         if(_initdone && PrioControl.btnVoiceVideo.IsChecked == false)
                             UIUtils.StaticLogger.logger.SendVerbose("Mode changed outside of App");
                         PrioControl.btnVoiceVideo.IsChecked = true;
                         break;
 
-                    case ServiceHelper.ModeID.MODE_PRODUCTIVITY:
+                    case ServiceHelper.ModeID.PROD:
                         if(_initdone && PrioControl.btnProductivity.IsChecked == false)
                             UIUtils.StaticLogger.logger.SendVerbose("Mode changed outside of App");
                         PrioControl.btnProductivity.IsChecked = true;
                         break;
                     
-                    case ServiceHelper.ModeID.MODE_AI:
+                    case ServiceHelper.ModeID.AI:
                         if(_initdone && PrioControl.btnAI.IsChecked == false)
                             UIUtils.StaticLogger.logger.SendVerbose("Mode changed outside of App");
                         PrioControl.btnAI.IsChecked = true;
                         break;
                     
-                    // Any mode without a button, including unknown values, sends MODE_DEFAULT to
+                    // Any mode without a button, including unknown values, sends DEFAULT to
                     // the service on every poll while it persists.
                     default:    // MODE_UNKNOWN and invalid modes
                         if(_initdone && (PrioControl.btnGaming.IsChecked == true
@@ -437,7 +458,7 @@ namespace Zalrevia
                             UIUtils.StaticLogger.logger.SendVerbose("Mode changed to default outside of App");
                         // activatePrioMode runs inside this Invoke, so setMode and the tile
                         // refresh happen on the UI thread.
-                        activatePrioMode(ServiceHelper.ModeID.MODE_DEFAULT);
+                        activatePrioMode(ServiceHelper.ModeID.DEFAULT);
                         break;
                 }
             });
@@ -472,10 +493,7 @@ namespace Zalrevia
 
                     try
                     {
-                        if (this._helper == null)
-                            continue;
-
-                        if (_helper.isValidPlatform())
+                        if (this._helper != null && _helper.isValidPlatform())
                         {
                             ////////////////////////////////////////////////////////////////////////////////
                             // Update all status info at this point
@@ -597,9 +615,8 @@ namespace Zalrevia
                 return;
                 
             
-            // includeBWC is false here, and the BWC state is read separately just below through
-            // isBWCEnabled.
-            this._helper.CheckServiceStatus(includeBWC: false);      // used by toast updates
+            // The BWC state is read separately just below through isBWCEnabled.
+            this._helper.CheckServiceStatus(false);      // used by toast updates
             _helper.checkConnectivity();
 
             if(!_helper.isServiceConnected())
