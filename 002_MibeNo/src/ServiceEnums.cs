@@ -1,8 +1,8 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-// Moved from 003_ZaldeLio/src/MibeNo/IServiceManager.cs (kept there, out of the build): the MibeNo
-// types that only that copy declares, so each MibeNo type is built once, in this assembly.
+// Moved from 003_ZaldeLio/src/MibeNo/IServiceManager.cs: the MibeNo types that only that copy
+// declared. The types it repeats stay there, out of the build; each is built once, in this assembly.
 namespace MibeNo
 {
     public enum RuleState
