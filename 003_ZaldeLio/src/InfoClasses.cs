@@ -82,11 +82,6 @@ namespace ZaldeLio
         {
         }
 
-        internal static int ToInt(NetworkInterfaceType_Type networkInterfaceType_Type, NetworkInterfaceType_Device networkInterfaceType_Device)
-        {
-            return ((int)networkInterfaceType_Type << 8) | (int)networkInterfaceType_Device;
-        }
-
         public NetworkInterfaceType_Type InterfaceType { get; }
         public NetworkInterfaceType_Device InterfaceDevice { get; }
 

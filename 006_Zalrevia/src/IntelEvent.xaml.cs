@@ -30,10 +30,5 @@ namespace Zalrevia
             // Placeholders and one-off events carry no count.
             txtCount.Text = info.numOccurances > 0 ? info.numOccurances.ToString() : "";
         }
-
-        public override string ToString()
-        {
-            return info.notificationStr;
-        }
     }
 }

@@ -104,7 +104,6 @@ namespace Zalrevia
                         if (_helper.isValidPlatform())
                         {
                             _helper.CheckServiceStatus(false);
-                            _helper.checkConnectivity();
                             // The scan raises the KAPS events that UIHelper turns into notifications
                             // and the better-AP toast.
                             List<APInfo> aps = _helper.kaps.getAPs();

@@ -11,12 +11,10 @@ namespace Zalrevia
         {
             InitializeComponent();
             FlowDirection = System.Globalization.CultureInfo.CurrentUICulture.TextInfo.IsRightToLeft ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
-            Title = Strings.StringDB.Title_NoTranslation;
             txtMessage.Text = message;
             btnOk.Content = Strings.StringDB.Ok;
-            Tag = context;
             // Only a shown window can own another one.
-            if (owner != null && owner != this && owner.IsVisible)
+            if (owner != null && owner.IsVisible)
             {
                 Owner = owner;
             }

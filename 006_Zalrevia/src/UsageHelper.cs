@@ -399,7 +399,7 @@ namespace Zalrevia
             double voiceMB = GetUsageMB(ServiceHelper.CategoryID.REALTIME, isDaySelected);
             double streamingMB = GetUsageMB(ServiceHelper.CategoryID.STREAMING, isDaySelected);
             double gamingMB = GetUsageMB(ServiceHelper.CategoryID.GAMES, isDaySelected);
-            // Cloud and web downloads are shown as one figure.
+            // Downloads and web downloads are shown as one figure.
             double downloadMB = GetUsageMB(ServiceHelper.CategoryID.DOWNLOAD, isDaySelected) + GetUsageMB(ServiceHelper.CategoryID.WEBDOWNLOAD, isDaySelected);
             // Productivity mode boosts the Default category (ServiceHelper.ModeToBoostedCat).
             double productivityMB = GetUsageMB(ServiceHelper.CategoryID.DEFAULT, isDaySelected);

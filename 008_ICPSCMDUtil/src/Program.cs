@@ -93,27 +93,10 @@ namespace ICPSCMDUtil
                 return ArgumentForm(underlying) + (underlying == typeof(bool) ? "|all" : "") + ", optional";
             }
 
-            if (type == typeof(bool))
-            {
-                return "on|off";
-            }
-
-            if (type.IsEnum)
-            {
-                return string.Join("|", Enum.GetNames(type));
-            }
-
-            if (type == typeof(string[]))
-            {
-                return "value,value,...";
-            }
-
-            if (type == typeof(List<InterfacePriority>))
-            {
-                return "priority=mac,priority=mac,...";
-            }
-
-            return type.Name.ToLowerInvariant();
+            return type == typeof(bool) ? "on|off" :
+                type.IsEnum ? string.Join("|", Enum.GetNames(type)) :
+                type == typeof(string[]) ? "value,value,..." :
+                type == typeof(List<InterfacePriority>) ? "priority=mac,priority=mac,..." : type.Name.ToLowerInvariant();
         }
 
         /// <summary>
@@ -139,15 +122,7 @@ namespace ICPSCMDUtil
                     next++;
                 }
             }
-            catch (FormatException)
-            {
-                return null;
-            }
-            catch (ArgumentException)
-            {
-                return null;
-            }
-            catch (OverflowException)
+            catch (Exception)
             {
                 return null;
             }

@@ -300,7 +300,7 @@ namespace EvlaVan
 						DEBUG.DEBUG_OUT(101, "KillNotificationThread - EXCEPTION " + e1.Message + "\n");
 					}
 
-					// Cleared even when Join or Abort threw.
+					// Cleared even when Join threw.
 					m_NotificationThread = null;
 
 					DEBUG.DEBUG_OUT(101, "KillNotificationThread - EXIT\n");
@@ -827,7 +827,7 @@ namespace EvlaVan
 			try
 			{
 				// Exceptions from the pipe wait, including ThreadInterruptedException from
-				// Interrupt, are caught and the loop rechecks the flag; only the flag or Abort
+				// Interrupt, are caught and the loop rechecks the flag; only the flag
 				// ends it.
 				while (m_NotificationThreadRun == true)
 				{

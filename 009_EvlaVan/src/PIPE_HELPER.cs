@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
@@ -49,8 +50,7 @@ namespace EvlaVan
         {
             byte[] body = Encoding.UTF8.GetBytes(json);
             byte[] frame = new byte[4 + body.Length];
-            BitConverter.TryWriteBytes(new Span<byte>(frame, 0, 4), body.Length);
-            if (!BitConverter.IsLittleEndian) { Array.Reverse(frame, 0, 4); }
+            BinaryPrimitives.WriteInt32LittleEndian(frame, body.Length);
             body.CopyTo(frame, 4);
             stream.Write(frame, 0, frame.Length);
             stream.Flush();
@@ -66,8 +66,7 @@ namespace EvlaVan
             {
                 return null;
             }
-            if (!BitConverter.IsLittleEndian) { Array.Reverse(header); }
-            int length = BitConverter.ToInt32(header, 0);
+            int length = BinaryPrimitives.ReadInt32LittleEndian(header);
             if (length < 0 || length > MaxFrameBytes)
             {
                 throw new InvalidDataException("bad frame length " + length);
@@ -82,17 +81,7 @@ namespace EvlaVan
 
         private static bool ReadExactly(Stream stream, byte[] buffer)
         {
-            int read = 0;
-            while (read < buffer.Length)
-            {
-                int n = stream.Read(buffer, read, buffer.Length - read);
-                if (n == 0)
-                {
-                    return false;
-                }
-                read += n;
-            }
-            return true;
+            return stream.ReadAtLeast(buffer, buffer.Length, false) == buffer.Length;
         }
 
         private static String BuildRequest(String cmd, int index, String guid, object[] args)
@@ -189,18 +178,6 @@ namespace EvlaVan
         private static bool Ok(String reply)
         {
             return Code(reply) == 0;
-        }
-
-        private static T FromJson<T>(String json) where T : class
-        {
-            if (json == null)
-            {
-                return null;
-            }
-            using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(json)))
-            {
-                return new DataContractJsonSerializer(typeof(T)).ReadObject(stream) as T;
-            }
         }
 
         private static String ToJson<T>(T value)
@@ -341,7 +318,7 @@ namespace EvlaVan
             {
                 return new List<String>();
             }
-            ResponseForGetBssidsForNetwork parsed = FromJson<ResponseForGetBssidsForNetwork>(reply);
+            ResponseForGetBssidsForNetwork parsed = REGISTRY.FromJson<ResponseForGetBssidsForNetwork>(reply);
             return new List<String>(parsed?.bssids ?? new String[0]);
         }
 
@@ -383,7 +360,7 @@ namespace EvlaVan
 
         internal static IFScoreCtx[] GetIFScores()
         {
-            return FromJson<IFScoreCtx[]>(Response(Request("GetIFScores", 0, ""))) ?? new IFScoreCtx[0];
+            return REGISTRY.FromJson<IFScoreCtx[]>(Response(Request("GetIFScores", 0, ""))) ?? new IFScoreCtx[0];
         }
 
         // ---------------------------------------------------------------- notifications

@@ -277,7 +277,7 @@ namespace EvlaVan
             return FromJson<ScoreConfigParameterSet>(json) ?? new ScoreConfigParameterSet();
         }
 
-        private static T FromJson<T>(String json) where T : class
+        internal static T FromJson<T>(String json) where T : class
         {
             if (String.IsNullOrEmpty(json))
             {

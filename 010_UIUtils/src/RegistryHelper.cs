@@ -15,16 +15,7 @@ namespace UIUtils
 
         public static T GetRegKeyValue<T>(string keyPath, string valueName, T defaultValue)
         {
-            RegistryKey localMachine = null;
-            try
-            {
-                localMachine = Registry.LocalMachine;
-            }
-            catch (Exception e)
-            {
-                StaticLogger.logger.SendError("RegistryHelper - no registry: " + e.Message);
-            }
-            return RegistryUtils.GetRegKeyValue<T>(localMachine, keyPath, valueName, defaultValue);
+            return RegistryUtils.GetRegKeyValue<T>(Registry.LocalMachine, keyPath, valueName, defaultValue);
         }
 
         /// <summary>

@@ -66,8 +66,7 @@ namespace UIUtils
         /// </summary>
         public static int CheckWindowsUIMode(UIColorTheme defaultTheme)
         {
-            RegistryKey currentUser = OperatingSystem.IsWindows() ? Registry.CurrentUser : null;
-            int light = RegistryUtils.GetRegKeyValue<int>(currentUser, PERSONALIZE_PATH, "AppsUseLightTheme", -1);
+            int light = RegistryUtils.GetRegKeyValue<int>(Registry.CurrentUser, PERSONALIZE_PATH, "AppsUseLightTheme", -1);
             if (light == -1)
             {
                 return (int)defaultTheme;

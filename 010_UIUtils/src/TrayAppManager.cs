@@ -74,7 +74,7 @@ namespace UIUtils
             {
                 if (!IsTrayAppRunning())
                 {
-                    string path = Path.Combine(AppContext.BaseDirectory, TRAY_APP_NAME + (OperatingSystem.IsWindows() ? ".exe" : ""));
+                    string path = Path.Combine(AppContext.BaseDirectory, TRAY_APP_NAME + ".exe");
                     StaticLogger.logger.SendInfo("TrayAppManager - starting tray app " + path);
                     Process.Start(new ProcessStartInfo(path) { UseShellExecute = false })?.Dispose();
                 }

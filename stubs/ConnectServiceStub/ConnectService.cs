@@ -359,10 +359,6 @@ namespace ConnectServiceStub
             {
                 value = null;
             }
-            else if (name == "IsVPNInhibited")
-            {
-                value = (_global["VPNFound"] != "0" && _global["IgnoreVPN"] == "0") ? "1" : "0";
-            }
             else
             {
                 _adapter.TryGetValue(name, out value);

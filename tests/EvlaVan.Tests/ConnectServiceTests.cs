@@ -103,14 +103,11 @@ namespace EvlaVan.Tests
             {
                 Assert.True(ic.VPNFound);
                 ic.IgnoreVPN = 0;
-                Assert.True(ic.APS[0].VPNInhibited);
-                string reason = "";
-                Assert.False(ic.APS[0].ConnectAP(ref reason, "Office", "", "", false));
-                Assert.Equal("vpn", reason);
+                Assert.False(ic.APS[0].ConnectAP("Office", "", "", false));
 
                 ic.IgnoreVPN = 1;
                 Assert.Equal(1UL, ic.IgnoreVPN);
-                Assert.False(ic.APS[0].VPNInhibited);
+                Assert.True(ic.APS[0].ConnectAP("Office", "", "", false));
             }
             finally
             {
@@ -148,9 +145,7 @@ namespace EvlaVan.Tests
 
             // an open network needs no profile; an unknown one is refused
             Assert.True(ic.APS[0].ConnectAP("CafeOpen", "", "", false));
-            string reason = "";
-            Assert.False(ic.APS[0].ConnectAP(ref reason, "NoSuchNet", "", "", false));
-            Assert.Equal("unknown", reason);
+            Assert.False(ic.APS[0].ConnectAP("NoSuchNet", "", "", false));
         }
 
         [Fact]
@@ -178,12 +173,6 @@ namespace EvlaVan.Tests
             DenylistEntry entry = Assert.Single(ic.APS[0].Denylist);
             Assert.Equal("Caf\u00e9 \"A\"", entry.ssid);
             Assert.Equal(OfficeBssid, entry.bssid);
-
-            ic.APS[0].DenylistJson = "[[\"Office\",\"" + OfficeBssid + "\"]]";
-            Assert.Equal("[[\"Office\",\"" + OfficeBssid + "\"]]", ic.APS[0].DenylistJson);
-            // text that is not a list of lists is dropped
-            ic.APS[0].DenylistJson = "not json";
-            Assert.Equal("Office", Assert.Single(ic.APS[0].Denylist).ssid);
             ic.APS[0].Denylist = new List<DenylistEntry>();
         }
 
@@ -192,12 +181,9 @@ namespace EvlaVan.Tests
         {
             IIntelConnect ic = Create();
             Assert.True(ic.APS[0].ConnectAP("Office", "", "", false));
-            IFScoreCtx[] scores = ic.GetIFScores();
-            Assert.Equal(2, scores.Length);
-            IFScoreCtx wifi = scores.Single(s => s.MAC == ic.APS[0].AdapterMac);
+            IFScoreCtx wifi = ic.GetIFScores().Single(s => s.IFType == 71);
             Assert.True(wifi.Connected);
             Assert.Equal((int)ic.APS[0].ConnectedSQ, wifi.Score);
-            Assert.Contains(scores, s => s.IFType == 6 && s.Connected);
         }
 
         [Fact]
@@ -205,9 +191,10 @@ namespace EvlaVan.Tests
         {
             IIntelConnect ic = Create();
             Assert.True(ic.APS[0].ConnectAP("Office", "", "", false));
-            Assert.Equal(ic.APS[0].AdapterGuid, AdapterDump(ic)["AdapterGuid"]);
+            Assert.Equal(ConnectService.AdapterGuid, AdapterDump(ic)["AdapterGuid"]);
 
-            Dictionary<string, string> diag2 = JsonSerializer.Deserialize<Dictionary<string, string>>(ic.Diag2(-1, ic.APS[0].AdapterMac));
+            string mac = ic.GetIFScores().Single(s => s.IFType == 71).MAC;
+            Dictionary<string, string> diag2 = JsonSerializer.Deserialize<Dictionary<string, string>>(ic.Diag2(-1, mac));
             Assert.Equal("ok", diag2["status"]);
             Assert.Equal(ic.APS[0].ConnectedLinkRateTX.ToString(), diag2["linkrate_tx_mbps"]);
             Assert.True(double.Parse(diag2["blast"]) > 0);
