@@ -8,7 +8,7 @@ namespace MibeDor
     /// </summary>
     public class ETWLogger
     {
-        ETW_EventSource eventSource = new ETW_EventSource();
+        ETW_EventSource eventSource = ETW_EventSource.Log;
 
         // method to send ETW an error message
         public void SendError(string message)

@@ -19,7 +19,7 @@ namespace AnalyticsDataAccess
         /// Trace sessions enable this source by the name or GUID in the attribute, so changing
         /// either detaches existing listeners.
         /// </summary>
-        [EventSource(Name = "ETW_ICPS_UI", Guid = "{89309D41-9476-4D38-BED8-380E82839007}")]
+        [EventSource(Name = "ETW_ICPS_AnalyticsDataAccess", Guid = "{7E2C94A1-3B58-4F0D-A6C2-91D84B5F2E37}")]
         private class ETW_EventSource : EventSource
         {
             public static ETW_EventSource Log = new ETW_EventSource();
@@ -52,7 +52,7 @@ namespace AnalyticsDataAccess
 
         }
 
-        private ETW_EventSource eventSource = new ETW_EventSource();
+        private ETW_EventSource eventSource = ETW_EventSource.Log;
         public void SendError(string message)
         {
             // Prefixes stack because Error adds its own as well: SendError("x") ends up as "ERROR:

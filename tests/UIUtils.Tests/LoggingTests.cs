@@ -26,16 +26,20 @@ namespace UIUtils.Tests
         }
 
         /// <summary>
-        /// MibeDor's log source comes first, as in the app; UIUtils' own source must still work.
+        /// The MibeDor, AnalyticsDataAccess and UIUtils logs live side by side in the app; each
+        /// must reach a listener.
         /// </summary>
         [Fact]
-        public void UIUtilsLogReachesAListenerBesideTheMibeDorLog()
+        public void EachLogReachesAListener()
         {
             using (Listener listener = new Listener())
             {
                 MibeDor.StaticLogger.logger.SendInfo("from MibeDor");
+                AnalyticsDataAccess.ADAStaticLogger.logger.SendInfo("from AnalyticsDataAccess");
                 StaticLogger.logger.SendInfo("from UIUtils");
-                Assert.Contains("from UIUtils", listener.Messages);
+                Assert.Contains(listener.Messages, m => m.EndsWith("from MibeDor"));
+                Assert.Contains(listener.Messages, m => m.EndsWith("from AnalyticsDataAccess"));
+                Assert.Contains(listener.Messages, m => m.EndsWith("from UIUtils"));
             }
         }
     }
