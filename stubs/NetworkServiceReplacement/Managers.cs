@@ -1,8 +1,8 @@
 // Stands in for the network service's other managers (MibeNo.IRulesManager, ICategoriesManager,
 // IConfigurationManager, IConfigurationFileManager, ISpeedTestManager, IServiceManager,
 // IMultiInterfaceManager, IMultiInterfaceRoutingManagerType2, IActivityManager, IGroupBoostManager,
-// IScoringManager, IExternalStateManager): what is set is kept in the in-memory state of
-// NetworkService.cs and read back from it.
+// IScoringManager, IExternalStateManager): what is set is kept in the state of NetworkService.cs,
+// saved to its state file after each change, and read back from it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,6 +83,7 @@ namespace NetworkServiceReplacement
             {
                 S.RecentDomains.Remove(strName);
                 S.RecentDomains.Insert(0, strName);
+                S.Save();
             }
         }
 
@@ -91,6 +92,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 rules[strName] = new Rule { Regex = strRegex, Category = strCategory, Hidden = bHidden, Pinned = bPinned, Priority = iPriority, BandwidthLimitUp = iBandwidthLimitUp, BandwidthLimitDown = iBandwidthLimitDown, TimeSet = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+                NetworkService.State.Save();
             }
         }
 
@@ -115,6 +117,7 @@ namespace NetworkServiceReplacement
                 {
                     rules.Remove(strName);
                 }
+                NetworkService.State.Save();
             }
         }
 
@@ -132,6 +135,7 @@ namespace NetworkServiceReplacement
             {
                 S.ProcessRules.Clear();
                 S.DomainRules.Clear();
+                S.Save();
             }
         }
     }
@@ -171,6 +175,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.Categories[strName] = new[] { bHidden ? 1 : 0, bPinned ? 1 : 0, iPriority, iBandwidthLimitUp, iBandwidthLimitDown };
+                S.Save();
             }
         }
 
@@ -179,6 +184,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.ResetCategories();
+                S.Save();
             }
         }
     }
@@ -204,6 +210,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.Attributes[strAttribute] = oValue;
+                S.Save();
             }
         }
 
@@ -212,6 +219,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.Attributes.Remove(strAttribute);
+                S.Save();
             }
         }
 
@@ -220,22 +228,23 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.Attributes.Clear();
+                S.Save();
             }
         }
 
         public int PollInterval => S.PollInterval;
         public string HelpBasePath => S.HelpBasePath;
-        public int BandwidthControlMode { get { return S.BandwidthControlMode; } set { S.BandwidthControlMode = value; } }
-        public bool RunDriver { get { return S.RunDriver; } set { S.RunDriver = value; } }
-        public int DynamicBandwidthServiceMode { get { return S.DynamicBandwidthServiceMode; } set { S.DynamicBandwidthServiceMode = value; } }
-        public bool RunAPSuggestionService { get { return S.RunAPSuggestionService; } set { S.RunAPSuggestionService = value; } }
-        public int RunSpeedTestOnNetworkConnect { get { return S.RunSpeedTestOnNetworkConnect; } set { S.RunSpeedTestOnNetworkConnect = value; } }
-        public int DataCollection { get { return S.DataCollection; } set { S.DataCollection = value; } }
+        public int BandwidthControlMode { get { return S.BandwidthControlMode; } set { S.BandwidthControlMode = value; S.Save(); } }
+        public bool RunDriver { get { return S.RunDriver; } set { S.RunDriver = value; S.Save(); } }
+        public int DynamicBandwidthServiceMode { get { return S.DynamicBandwidthServiceMode; } set { S.DynamicBandwidthServiceMode = value; S.Save(); } }
+        public bool RunAPSuggestionService { get { return S.RunAPSuggestionService; } set { S.RunAPSuggestionService = value; S.Save(); } }
+        public int RunSpeedTestOnNetworkConnect { get { return S.RunSpeedTestOnNetworkConnect; } set { S.RunSpeedTestOnNetworkConnect = value; S.Save(); } }
+        public int DataCollection { get { return S.DataCollection; } set { S.DataCollection = value; S.Save(); } }
     }
 
     public class ConfigurationFileManager : ServiceObject, MibeNo.IConfigurationFileManager
     {
-        public string CurrentProfile { get { return S.CurrentProfile; } set { S.CurrentProfile = value; } }
+        public string CurrentProfile { get { return S.CurrentProfile; } set { S.CurrentProfile = value; S.Save(); } }
 
         /// <summary>
         /// There is no download server here; the start state stands for the data files.
@@ -309,9 +318,9 @@ namespace NetworkServiceReplacement
     /// </summary>
     public class MultiInterfaceManager : ServiceObject, MibeNo.MultiInterfaceManager
     {
-        public int MultiInterfaceMode { get { return S.MultiInterfaceMode; } set { S.MultiInterfaceMode = value; } }
-        public int MultiInterfaceSmartRedirectionMode { get { return S.MultiInterfaceSmartRedirectionMode; } set { S.MultiInterfaceSmartRedirectionMode = value; } }
-        public int MultiInterfacePriorityMappingMode { get { return S.MultiInterfacePriorityMappingMode; } set { S.MultiInterfacePriorityMappingMode = value; } }
+        public int MultiInterfaceMode { get { return S.MultiInterfaceMode; } set { S.MultiInterfaceMode = value; S.Save(); } }
+        public int MultiInterfaceSmartRedirectionMode { get { return S.MultiInterfaceSmartRedirectionMode; } set { S.MultiInterfaceSmartRedirectionMode = value; S.Save(); } }
+        public int MultiInterfacePriorityMappingMode { get { return S.MultiInterfacePriorityMappingMode; } set { S.MultiInterfacePriorityMappingMode = value; S.Save(); } }
         public int MultiInterfaceRoutingManagerType
         {
             get { _ = S; return 2; }
@@ -340,6 +349,7 @@ namespace NetworkServiceReplacement
                 S.PriorityRouting.Remove(bstrType);
                 S.TypeOrder.Remove(bstrType);
                 S.SignalStrengthMinimum.Remove(bstrType);
+                S.Save();
             }
         }
 
@@ -376,6 +386,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.PriorityRouting[bstrType] = Tuple.Create(pArraylPriority.ToArray(), pArrayNetworkInterfaceType.ToArray(), pArrayNetworkInterfaceMACAddress.ToArray());
+                S.Save();
             }
         }
 
@@ -392,6 +403,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.TypeOrder[bstrType] = pArrayNetworkInterfaceType.ToArray();
+                S.Save();
             }
         }
 
@@ -408,19 +420,21 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.SignalStrengthMinimum[bstrType] = newVal;
+                S.Save();
             }
         }
     }
 
     public class ActivityManager : ServiceObject, MibeNo.IActivityManager
     {
-        public int ActivityRulesMode { get { return S.ActivityRulesMode; } set { S.ActivityRulesMode = value; } }
+        public int ActivityRulesMode { get { return S.ActivityRulesMode; } set { S.ActivityRulesMode = value; S.Save(); } }
 
         public void ClearPriorityConnectionCountTriggeredRules()
         {
             lock (NetworkService.Lock)
             {
                 S.ActivityRules.Clear();
+                S.Save();
             }
         }
 
@@ -456,6 +470,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.ActivityRules[Tuple.Create(iPriority, iCurrentPortCount, iPreviousPortCount)] = new ServiceAction { Names = pArrayName.ToArray(), States = pArrayServiceState.ToArray(), Waits = pArrayWait.ToArray() };
+                S.Save();
             }
         }
 
@@ -464,13 +479,14 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.ActivityRules.Remove(Tuple.Create(iPriority, iCurrentPortCount, iPreviousPortCount));
+                S.Save();
             }
         }
     }
 
     public class GroupBoostManager : ServiceObject, MibeNo.IGroupBoostManager
     {
-        public int GroupBoostEnabledState { get { return S.GroupBoostEnabledState; } set { S.GroupBoostEnabledState = value; } }
+        public int GroupBoostEnabledState { get { return S.GroupBoostEnabledState; } set { S.GroupBoostEnabledState = value; S.Save(); } }
 
         public void ClearBoostedGroups()
         {
@@ -478,6 +494,7 @@ namespace NetworkServiceReplacement
             {
                 S.BoostedPriorities.Clear();
                 S.BoostedCategories.Clear();
+                S.Save();
             }
         }
 
@@ -504,6 +521,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.BoostedPriorities[iPriority] = new ServiceAction { Names = pArrayServiceName.ToArray(), StartTypes = pArrayServiceStartType.ToArray(), States = pArrayServiceState.ToArray(), Waits = pArrayWait.ToArray() };
+                S.Save();
             }
         }
 
@@ -512,6 +530,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.BoostedPriorities.Remove(iPriority);
+                S.Save();
             }
         }
 
@@ -538,6 +557,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.BoostedCategories[strCategory] = new ServiceAction { Names = pArrayServiceName.ToArray(), StartTypes = pArrayServiceStartType.ToArray(), States = pArrayServiceState.ToArray(), Waits = pArrayWait.ToArray() };
+                S.Save();
             }
         }
 
@@ -546,6 +566,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.BoostedCategories.Remove(strCategory);
+                S.Save();
             }
         }
 
@@ -580,6 +601,7 @@ namespace NetworkServiceReplacement
             {
                 S.InterfaceScores.Clear();
                 S.AccessPointScores.Clear();
+                S.Save();
             }
         }
 
@@ -620,6 +642,7 @@ namespace NetworkServiceReplacement
                 {
                     scores[pArrayKey[iIndex]] = pArrayScore[iIndex];
                 }
+                NetworkService.State.Save();
             }
         }
     }
@@ -634,6 +657,7 @@ namespace NetworkServiceReplacement
             lock (NetworkService.Lock)
             {
                 S.ExternalStates[iState] = new[] { iQualifier, iInformation1, iInformation2 };
+                S.Save();
             }
         }
     }

@@ -135,6 +135,7 @@ namespace NetworkServiceReplacement
                 }
                 network.BandwidthUp = lBandwidthUp;
                 network.BandwidthDown = lBandwidthDown;
+                S.Save();
             }
             S.RaiseNetworkInfoChanged(strMACAddress);
         }

@@ -1,10 +1,18 @@
 // Stands in for the out-of-process network service that ZaldeLio reaches over COM (CLSID
 // BF2E3B84-9D7F-4DA7-9EDC-104BDCC37727), which cannot be had here. It runs in process and keeps the
-// service's state in memory. ZaldeLio activates BandwidthControlManager when the environment
+// service's state in memory and, as the service keeps its settings across runs, in one file: the
+// settings are loaded when the replacement starts and saved after each change (SavedState below). The
+// file is named by the environment variable NETWORK_SERVICE_REPLACEMENT_STATE, else it is
+// NetworkServiceReplacement.json in the system temp folder; delete it to start from the defaults.
+// ZaldeLio activates BandwidthControlManager when the environment
 // variable ZALDELIO_SERVICE_TYPE is "NetworkServiceReplacement.BandwidthControlManager, NetworkServiceReplacement".
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.Json;
 using MibeNo;
 
 namespace NetworkServiceReplacement
@@ -191,22 +199,61 @@ namespace NetworkServiceReplacement
 
     internal class Rule
     {
-        internal string Regex;
-        internal string Category;
-        internal bool Hidden;
-        internal bool Pinned;
-        internal int Priority;
-        internal int BandwidthLimitUp;
-        internal int BandwidthLimitDown;
-        internal long TimeSet;
+        public string Regex;
+        public string Category;
+        public bool Hidden;
+        public bool Pinned;
+        public int Priority;
+        public int BandwidthLimitUp;
+        public int BandwidthLimitDown;
+        public long TimeSet;
     }
 
     internal class ServiceAction
     {
-        internal string[] Names;
-        internal int[] StartTypes;
-        internal int[] States;
-        internal bool[] Waits;
+        public string[] Names;
+        public int[] StartTypes;
+        public int[] States;
+        public bool[] Waits;
+    }
+
+    /// <summary>
+    /// What the service keeps across its runs, as the state file holds it: its settings, with each
+    /// configuration attribute's type, and not the event sinks nor the adapters, links, access points
+    /// and profiles it starts with.
+    /// </summary>
+    internal class SavedState
+    {
+        internal static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
+
+        public Dictionary<string, Rule> ProcessRules;
+        public Dictionary<string, Rule> DomainRules;
+        public List<string> RecentDomains;
+        public Dictionary<string, int[]> Categories;
+        public Dictionary<string, KeyValuePair<TypeCode, string>> Attributes;
+        public int BandwidthControlMode;
+        public bool RunDriver;
+        public int DynamicBandwidthServiceMode;
+        public bool RunAPSuggestionService;
+        public int RunSpeedTestOnNetworkConnect;
+        public int DataCollection;
+        public string CurrentProfile;
+        public int MultiInterfaceMode;
+        public int MultiInterfaceSmartRedirectionMode;
+        public int MultiInterfacePriorityMappingMode;
+        public Dictionary<string, Tuple<int[], int[], string[]>> PriorityRouting;
+        public Dictionary<string, int[]> TypeOrder;
+        public Dictionary<string, int> SignalStrengthMinimum;
+        public int ActivityRulesMode;
+        public List<KeyValuePair<Tuple<int, int, int>, ServiceAction>> ActivityRules;
+        public int GroupBoostEnabledState;
+        public Dictionary<int, ServiceAction> BoostedPriorities;
+        public Dictionary<string, ServiceAction> BoostedCategories;
+        public Dictionary<string, int> InterfaceScores;
+        public Dictionary<string, int> AccessPointScores;
+        public Dictionary<int, int[]> ExternalStates;
+        /// <summary> Network MAC address to its bandwidth limits, up and down. </summary>
+        public Dictionary<string, long[]> NetworkLimits;
     }
 
     /// <summary>
@@ -225,12 +272,12 @@ namespace NetworkServiceReplacement
         internal readonly HashSet<string> Profiles = new HashSet<string>();
         internal int MultiStationCount = 1;
 
-        internal readonly Dictionary<string, Rule> ProcessRules = new Dictionary<string, Rule>();
-        internal readonly Dictionary<string, Rule> DomainRules = new Dictionary<string, Rule>();
-        internal readonly List<string> RecentDomains = new List<string>();
-        internal readonly Dictionary<string, int[]> Categories = new Dictionary<string, int[]>();
+        internal Dictionary<string, Rule> ProcessRules = new Dictionary<string, Rule>();
+        internal Dictionary<string, Rule> DomainRules = new Dictionary<string, Rule>();
+        internal List<string> RecentDomains = new List<string>();
+        internal Dictionary<string, int[]> Categories = new Dictionary<string, int[]>();
 
-        internal readonly Dictionary<string, object> Attributes = new Dictionary<string, object>();
+        internal Dictionary<string, object> Attributes = new Dictionary<string, object>();
         internal long DefaultBandwidthUp = 20000000;
         internal long DefaultBandwidthDown = 100000000;
         internal int PollInterval = 1000;
@@ -246,18 +293,18 @@ namespace NetworkServiceReplacement
         internal int MultiInterfaceMode;
         internal int MultiInterfaceSmartRedirectionMode;
         internal int MultiInterfacePriorityMappingMode;
-        internal readonly Dictionary<string, Tuple<int[], int[], string[]>> PriorityRouting = new Dictionary<string, Tuple<int[], int[], string[]>>();
-        internal readonly Dictionary<string, int[]> TypeOrder = new Dictionary<string, int[]>();
-        internal readonly Dictionary<string, int> SignalStrengthMinimum = new Dictionary<string, int>();
+        internal Dictionary<string, Tuple<int[], int[], string[]>> PriorityRouting = new Dictionary<string, Tuple<int[], int[], string[]>>();
+        internal Dictionary<string, int[]> TypeOrder = new Dictionary<string, int[]>();
+        internal Dictionary<string, int> SignalStrengthMinimum = new Dictionary<string, int>();
 
         internal int ActivityRulesMode;
-        internal readonly Dictionary<Tuple<int, int, int>, ServiceAction> ActivityRules = new Dictionary<Tuple<int, int, int>, ServiceAction>();
+        internal Dictionary<Tuple<int, int, int>, ServiceAction> ActivityRules = new Dictionary<Tuple<int, int, int>, ServiceAction>();
         internal int GroupBoostEnabledState;
-        internal readonly Dictionary<int, ServiceAction> BoostedPriorities = new Dictionary<int, ServiceAction>();
-        internal readonly Dictionary<string, ServiceAction> BoostedCategories = new Dictionary<string, ServiceAction>();
-        internal readonly Dictionary<string, int> InterfaceScores = new Dictionary<string, int>();
-        internal readonly Dictionary<string, int> AccessPointScores = new Dictionary<string, int>();
-        internal readonly Dictionary<int, int[]> ExternalStates = new Dictionary<int, int[]>();
+        internal Dictionary<int, ServiceAction> BoostedPriorities = new Dictionary<int, ServiceAction>();
+        internal Dictionary<string, ServiceAction> BoostedCategories = new Dictionary<string, ServiceAction>();
+        internal Dictionary<string, int> InterfaceScores = new Dictionary<string, int>();
+        internal Dictionary<string, int> AccessPointScores = new Dictionary<string, int>();
+        internal Dictionary<int, int[]> ExternalStates = new Dictionary<int, int[]>();
 
         internal ServiceState()
         {
@@ -273,6 +320,107 @@ namespace NetworkServiceReplacement
             Adapters.AddRange(new[] { wired, wireless });
             wired.Connect(lan);
             wireless.Connect(wlan);
+            Load();
+        }
+
+        internal static string StateFile => Environment.GetEnvironmentVariable("NETWORK_SERVICE_REPLACEMENT_STATE") ?? Path.Combine(Path.GetTempPath(), "NetworkServiceReplacement.json");
+
+        /// <summary>
+        /// A state file that is missing or can't be read leaves the defaults.
+        /// </summary>
+        void Load()
+        {
+            SavedState saved;
+            try
+            {
+                saved = JsonSerializer.Deserialize<SavedState>(File.ReadAllText(StateFile), SavedState.Options);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            if (saved == null)
+            {
+                return;
+            }
+            ProcessRules = saved.ProcessRules;
+            DomainRules = saved.DomainRules;
+            RecentDomains = saved.RecentDomains;
+            Categories = saved.Categories;
+            Attributes = saved.Attributes.ToDictionary(x => x.Key, x => (x.Value.Key == TypeCode.Empty) ? null : Convert.ChangeType(x.Value.Value, x.Value.Key, CultureInfo.InvariantCulture));
+            BandwidthControlMode = saved.BandwidthControlMode;
+            RunDriver = saved.RunDriver;
+            DynamicBandwidthServiceMode = saved.DynamicBandwidthServiceMode;
+            RunAPSuggestionService = saved.RunAPSuggestionService;
+            RunSpeedTestOnNetworkConnect = saved.RunSpeedTestOnNetworkConnect;
+            DataCollection = saved.DataCollection;
+            CurrentProfile = saved.CurrentProfile;
+            MultiInterfaceMode = saved.MultiInterfaceMode;
+            MultiInterfaceSmartRedirectionMode = saved.MultiInterfaceSmartRedirectionMode;
+            MultiInterfacePriorityMappingMode = saved.MultiInterfacePriorityMappingMode;
+            PriorityRouting = saved.PriorityRouting;
+            TypeOrder = saved.TypeOrder;
+            SignalStrengthMinimum = saved.SignalStrengthMinimum;
+            ActivityRulesMode = saved.ActivityRulesMode;
+            ActivityRules = saved.ActivityRules.ToDictionary(x => x.Key, x => x.Value);
+            GroupBoostEnabledState = saved.GroupBoostEnabledState;
+            BoostedPriorities = saved.BoostedPriorities;
+            BoostedCategories = saved.BoostedCategories;
+            InterfaceScores = saved.InterfaceScores;
+            AccessPointScores = saved.AccessPointScores;
+            ExternalStates = saved.ExternalStates;
+            foreach (Network network in Networks.Where(x => saved.NetworkLimits.ContainsKey(x.MACAddress)))
+            {
+                network.BandwidthUp = saved.NetworkLimits[network.MACAddress][0];
+                network.BandwidthDown = saved.NetworkLimits[network.MACAddress][1];
+            }
+        }
+
+        /// <summary>
+        /// Called after each change. A failed save does not fail the call that made the change.
+        /// </summary>
+        internal void Save()
+        {
+            lock (NetworkService.Lock)
+            {
+                var saved = new SavedState
+                {
+                    ProcessRules = ProcessRules,
+                    DomainRules = DomainRules,
+                    RecentDomains = RecentDomains,
+                    Categories = Categories,
+                    Attributes = Attributes.ToDictionary(x => x.Key, x => new KeyValuePair<TypeCode, string>(Convert.GetTypeCode(x.Value), Convert.ToString(x.Value, CultureInfo.InvariantCulture))),
+                    BandwidthControlMode = BandwidthControlMode,
+                    RunDriver = RunDriver,
+                    DynamicBandwidthServiceMode = DynamicBandwidthServiceMode,
+                    RunAPSuggestionService = RunAPSuggestionService,
+                    RunSpeedTestOnNetworkConnect = RunSpeedTestOnNetworkConnect,
+                    DataCollection = DataCollection,
+                    CurrentProfile = CurrentProfile,
+                    MultiInterfaceMode = MultiInterfaceMode,
+                    MultiInterfaceSmartRedirectionMode = MultiInterfaceSmartRedirectionMode,
+                    MultiInterfacePriorityMappingMode = MultiInterfacePriorityMappingMode,
+                    PriorityRouting = PriorityRouting,
+                    TypeOrder = TypeOrder,
+                    SignalStrengthMinimum = SignalStrengthMinimum,
+                    ActivityRulesMode = ActivityRulesMode,
+                    ActivityRules = ActivityRules.ToList(),
+                    GroupBoostEnabledState = GroupBoostEnabledState,
+                    BoostedPriorities = BoostedPriorities,
+                    BoostedCategories = BoostedCategories,
+                    InterfaceScores = InterfaceScores,
+                    AccessPointScores = AccessPointScores,
+                    ExternalStates = ExternalStates,
+                    NetworkLimits = Networks.ToDictionary(x => x.MACAddress, x => new[] { x.BandwidthUp, x.BandwidthDown })
+                };
+                try
+                {
+                    File.WriteAllText(StateFile, JsonSerializer.Serialize(saved, SavedState.Options));
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
 
         internal void ResetCategories()

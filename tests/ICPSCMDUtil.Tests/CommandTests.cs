@@ -10,7 +10,8 @@ namespace ICPSCMDUtil.Tests
 {
     /// <summary>
     /// Starts the connect-service stand-in on a pipe of its own; the network-service replacement
-    /// is reached through ZALDELIO_SERVICE_TYPE and keeps its state for the whole process.
+    /// is reached through ZALDELIO_SERVICE_TYPE and starts from its defaults, in a state file of
+    /// this project's own.
     /// </summary>
     public sealed class StandIns : IDisposable
     {
@@ -20,6 +21,9 @@ namespace ICPSCMDUtil.Tests
         public StandIns()
         {
             Environment.SetEnvironmentVariable(ConnectService.PipeNameSetting, Connect.PipeName);
+            string stateFile = Path.Combine(AppContext.BaseDirectory, "NetworkServiceReplacement.json");
+            File.Delete(stateFile);
+            Environment.SetEnvironmentVariable("NETWORK_SERVICE_REPLACEMENT_STATE", stateFile);
             Environment.SetEnvironmentVariable("ZALDELIO_SERVICE_TYPE", ServiceType);
             Connect.Start();
         }

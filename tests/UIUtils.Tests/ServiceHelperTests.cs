@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UIUtils;
 using Xunit;
@@ -12,12 +13,16 @@ namespace UIUtils.Tests
 {
     /// <summary>
     /// UIUtils.ServiceHelper as the app builds it: ZaldeLio over the in-process network-service
-    /// replacement, selected through ZALDELIO_SERVICE_TYPE. The replacement's state is process-wide.
+    /// replacement, selected through ZALDELIO_SERVICE_TYPE. The replacement's state is process-wide, and starts
+    /// from its defaults in a state file of this project's own.
     /// </summary>
     public class ServiceHelperTests
     {
         static ServiceHelperTests()
         {
+            string stateFile = Path.Combine(AppContext.BaseDirectory, "NetworkServiceReplacement.json");
+            File.Delete(stateFile);
+            Environment.SetEnvironmentVariable("NETWORK_SERVICE_REPLACEMENT_STATE", stateFile);
             Environment.SetEnvironmentVariable("ZALDELIO_SERVICE_TYPE", "NetworkServiceReplacement.BandwidthControlManager, NetworkServiceReplacement");
         }
 

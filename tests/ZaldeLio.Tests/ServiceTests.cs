@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using MibeNo;
@@ -22,6 +23,9 @@ namespace ZaldeLio.Tests
 
         static IKillerNetworkService Connect()
         {
+            string strStateFile = Path.Combine(AppContext.BaseDirectory, "NetworkServiceReplacement.json");
+            File.Delete(strStateFile);
+            Environment.SetEnvironmentVariable("NETWORK_SERVICE_REPLACEMENT_STATE", strStateFile);
             Environment.SetEnvironmentVariable("ZALDELIO_SERVICE_TYPE", "NetworkServiceReplacement.BandwidthControlManager, NetworkServiceReplacement");
             IKillerNetworkService service = KillerNetworkServiceFactory.CreateService();
             service.Initialize();
