@@ -3,8 +3,9 @@
 // networks it knows and their profiles, the current connection and the interfaces) and answers
 // every PIPE_HELPER call from that state, with the same framing: byte mode, each message a 4-byte
 // little-endian length and then UTF-8 JSON. It publishes, through "GetValue", the values the
-// registry holds on Windows, except the AP candidate lists, their scores and the ready flags,
-// which a real service computes from live scans; those stay absent.
+// registry holds on Windows. What a real service computes from live scans (the AP candidate
+// lists, their scores and the suggested network) it computes from the networks, profiles and
+// connection it keeps; the ready flags are set while it listens.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +14,7 @@ using System.Linq;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -25,6 +27,7 @@ namespace ConnectServiceStub
         public const string AdapterGuid = "{6f1c2a4e-3b7d-4e10-9a55-2c8d0e4b7a11}";
         private const string AdapterMac = "02-00-00-00-00-10";
         private const string EthernetMac = "02-00-00-00-00-20";
+        private const int MaxScore = 100;
 
         private sealed class Network
         {
@@ -69,6 +72,7 @@ namespace ConnectServiceStub
             _global["DCFound"] = "0";
             _global["LTPSDetected"] = "0";
             _global["UsingDriverScoring"] = "0";
+            _global["APScoreMaxDefault"] = MaxScore.ToString();
 
             _adapter["AdapterGuid"] = AdapterGuid;
             _adapter["AdapterName"] = "Wi-Fi";
@@ -99,6 +103,7 @@ namespace ConnectServiceStub
             _networks.Add(new Network { Ssid = "CafeOpen", Bssid = "0a-00-00-00-00-04", Band = "2.4Ghz", CenterMhz = 2462, Security = 1, Quality = 50, LinkRateMbps = 72 });
             _profiles.Add("HomeNet");
             _profiles.Add("Office");
+            PublishCandidates();
         }
 
         /// <summary>
@@ -115,6 +120,7 @@ namespace ConnectServiceStub
 
         public void Start()
         {
+            SetReady("1");
             _cancel = new CancellationTokenSource();
             _acceptLoop = Task.Run(() => AcceptLoop(_cancel.Token));
         }
@@ -126,6 +132,7 @@ namespace ConnectServiceStub
                 return;
             }
             _cancel.Cancel();
+            SetReady("0");
             try { _acceptLoop.Wait(2000); } catch (AggregateException) { }
             lock (_subscribers)
             {
@@ -138,6 +145,15 @@ namespace ConnectServiceStub
         public void Dispose()
         {
             Stop();
+        }
+
+        private void SetReady(string flag)
+        {
+            lock (_lock)
+            {
+                _global["IsAPSReady"] = flag;
+                _global["IsACMReady"] = flag;
+            }
         }
 
         // ---------------------------------------------------------------- transport
@@ -343,6 +359,7 @@ namespace ConnectServiceStub
                         return new JsonObject { ["status"] = "unknown command", ["code"] = -1 };
                 }
                 changed = cmd;
+                PublishCandidates();
             }
             Publish(changed);
             return reply;
@@ -418,6 +435,51 @@ namespace ConnectServiceStub
         }
 
         /// <summary>
+        /// A network scores its link quality, 0 to MaxScore; no network scores 0.
+        /// </summary>
+        private static int Score(Network n)
+        {
+            return n?.Quality ?? 0;
+        }
+
+        /// <summary>
+        /// Publishes what a real service derives from its scans: the networks with a profile, best
+        /// first (the client takes the first as the best), the rest, the profiles with no network
+        /// in range, the current network's score and the suggestion: the best profiled network off
+        /// the deny list that beats the current one by at least APScoreThreshold.
+        /// </summary>
+        private void PublishCandidates()
+        {
+            Network current = Current();
+            List<Network> ranked = _networks.OrderByDescending(Score).ToList();
+            // deny-list strings arrive \uXXXX-escaped
+            HashSet<string> denied = new HashSet<string>(JsonNode.Parse(_adapter["DenylistJson"]).AsArray()
+                .Select(pair => Regex.Replace(pair[1]?.ToString() ?? "", @"\\u([0-9A-Fa-f]{4})", m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString())));
+            Network suggested = ranked.FirstOrDefault(n => _profiles.Contains(n.Ssid) && n != current && !denied.Contains(n.Bssid)
+                && Score(n) - Score(current) >= double.Parse(_adapter["APScoreThreshold"]));
+            _adapter["APCandidates"] = Candidates(ranked.Where(n => _profiles.Contains(n.Ssid)), "auto");
+            _adapter["APNONCandidates"] = Candidates(ranked.Where(n => !_profiles.Contains(n.Ssid)), "unknown");
+            _adapter["UNSEENCandidates"] = new JsonArray(_profiles.Where(p => _networks.All(n => n.Ssid != p))
+                .Select(p => (JsonNode)new JsonObject { ["ssid"] = p, ["auto"] = "auto" }).ToArray()).ToJsonString();
+            _adapter["ConnectedScore"] = Score(current).ToString();
+            _adapter["SuggestedNetwork"] = suggested?.Ssid ?? "";
+            _adapter["SuggestedNetworkSSID"] = suggested?.Ssid ?? "";
+            _adapter["SuggestedNetworkBSSID"] = suggested?.Bssid ?? "";
+        }
+
+        /// <summary>
+        /// A JSON array of the client's Candidate objects, every value a string.
+        /// </summary>
+        private static string Candidates(IEnumerable<Network> networks, string auto)
+        {
+            return new JsonArray(networks.Select(n => (JsonNode)new JsonObject
+            {
+                ["ssid"] = n.Ssid, ["bssid"] = n.Bssid, ["band"] = n.Band, ["channel"] = ((n.CenterMhz - (n.CenterMhz < 5000 ? 2407 : 5000)) / 5).ToString(),
+                ["auto"] = auto, ["score"] = Score(n).ToString(), ["lq"] = n.Quality.ToString(), ["security"] = n.Security.ToString()
+            }).ToArray()).ToJsonString();
+        }
+
+        /// <summary>
         /// The Wi-Fi interface scores its link quality while connected; the wired interface is up
         /// at 1 Gbit/s and scores full.
         /// </summary>
@@ -425,9 +487,9 @@ namespace ConnectServiceStub
         {
             Network current = Current();
             return new JsonArray(
-                new JsonObject { ["Score"] = current?.Quality ?? 0, ["IFType"] = 71, ["Adapter_Description"] = _adapter["AdapterDescription"], ["MAC"] = AdapterMac,
+                new JsonObject { ["Score"] = Score(current), ["IFType"] = 71, ["Adapter_Description"] = _adapter["AdapterDescription"], ["MAC"] = AdapterMac,
                     ["Connected"] = current != null, ["BandDescription"] = current?.Band ?? "", ["SecurityLevel"] = current?.Security ?? 0 },
-                new JsonObject { ["Score"] = 100, ["IFType"] = 6, ["Adapter_Description"] = "Stand-in Ethernet adapter", ["MAC"] = EthernetMac,
+                new JsonObject { ["Score"] = MaxScore, ["IFType"] = 6, ["Adapter_Description"] = "Stand-in Ethernet adapter", ["MAC"] = EthernetMac,
                     ["Connected"] = true, ["BandDescription"] = "", ["SecurityLevel"] = 0 });
         }
 

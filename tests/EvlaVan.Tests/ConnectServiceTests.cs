@@ -56,8 +56,7 @@ namespace EvlaVan.Tests
             Assert.True(ic.IsPipeRunning);
             Assert.Equal(1UL, ic.NumberWifiAdapters);
             Assert.True(ic.APS[0].RadioEnabled);
-            // the ready flag comes only from the registry: absent here
-            Assert.False(ic.IsReady);
+            Assert.True(ic.IsReady);
         }
 
         [Fact]

@@ -167,6 +167,13 @@ namespace ICPSCMDUtil.Tests
         }
 
         [Fact]
+        public void SuggestedAPIsTheBestProfiledNetworkWhileDisconnected()
+        {
+            string suggestion = Ok("GetSuggestedAP");
+            Assert.Contains("apinfo.SSID=HomeNet apinfo.BSSID=0a-00-00-00-00-01 apinfo.score=80 ", suggestion);
+        }
+
+        [Fact]
         public void MissingServiceAndBadInputHaveTheirOwnExitCodes()
         {
             Environment.SetEnvironmentVariable("ZALDELIO_SERVICE_TYPE", null);

@@ -59,8 +59,10 @@ namespace UIUtils.Tests
         public void ConnectingReachesTheServiceAndStaticInterfacesLeaveWifiOut()
         {
             Assert.Equal("disconnected", _kaps.getConnectStatus());
-            Assert.Empty(_kaps.getAPs());
-            Assert.Equal(NotificationType.CLEAR_PHYMISMATCH, Assert.Single(_events).type);
+            // profiled networks best first, then the one without a profile; the best is suggested
+            Assert.Equal(new[] { "0a-00-00-00-00-01 80", "0a-00-00-00-00-03 70", "0a-00-00-00-00-02 60", "0a-00-00-00-00-04 50" },
+                _kaps.getAPs().Select(ap => ap.BSSID + " " + ap.score));
+            Assert.Equal(new[] { NotificationType.CLEAR_PHYMISMATCH, NotificationType.BETTER_AP_FOUND }, _events.Select(e => e.type));
 
             Assert.True(_kaps.ConnectToAP(new APInfo("HomeNet", "", "", "", "", "", true, "", "")));
             Assert.Equal("connected", _kaps.getConnectStatus());
