@@ -4844,11 +4844,10 @@ namespace ZaldeLio
                     bRetVal = GetCurrentUploadDownloadLimits(networkInfo, out lUploadLimit, out lDownloadLimit);
                     if (bRetVal)
                     {
-                        // The limits are not checked before dividing: a limit of -1 gives a
-                        // negative percentage, and if the divisor comes out as 0 the division
-                        // throws.
-                        iCurrentPercentageBandwidthUsageUp = (int)((processDomainInfo.BandwidthUp.Rate * 100) / lUploadLimit);
-                        iCurrentPercentageBandwidthUsageDown = (int)((processDomainInfo.BandwidthDown.Rate * 100) / lDownloadLimit);
+                        // A limit that is not positive (0, or -1 when no default was read)
+                        // gives a percentage of 0.
+                        iCurrentPercentageBandwidthUsageUp = lUploadLimit > 0 ? (int)((processDomainInfo.BandwidthUp.Rate * 100) / lUploadLimit) : 0;
+                        iCurrentPercentageBandwidthUsageDown = lDownloadLimit > 0 ? (int)((processDomainInfo.BandwidthDown.Rate * 100) / lDownloadLimit) : 0;
                     }
                 }
             }
