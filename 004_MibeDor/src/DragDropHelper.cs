@@ -100,6 +100,8 @@ namespace MibeDor
                 rect.Location = new Point(rect.Location.X - (BorderThickness + 1) / 2, rect.Location.Y - (BorderThickness + 1) / 2);
                 Pen p = new Pen(_colorHighlight, BorderThickness);
                 g.DrawRectangle(p, rect);
+                p.Dispose();
+                g.Dispose();
                 _boolControlBelowHighlighted = true;
             }
         }
