@@ -90,6 +90,7 @@ namespace MibeDor
                 RestartPending = false;
                 if (IsBusy)
                 {
+                    WorkerSupportsCancellation = true;
                     base.CancelAsync();
                 }
             }
