@@ -337,8 +337,7 @@ namespace Zalrevia
             // when this is called.
             if (info.RightBud)
             {
-                output += StringDB.BTItemAccessStringConnectionLeftRight.Replace("%3", info.RightBud.ToString());
-                output += StringDB.BTItemAccessStringConnectionLeftRight.Replace("%4", info.LeftBud.ToString());
+                output += StringDB.BTItemAccessStringConnectionLeftRight.Replace("%3", info.connected_right.ToString()).Replace("%4", info.connected_left.ToString());
             }
             else
             {
