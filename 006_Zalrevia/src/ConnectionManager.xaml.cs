@@ -452,11 +452,12 @@ namespace Zalrevia
         }
 
         /// <summary>
-        /// Before this runs, populateWindow must have filled _prioList and _prioInfoList. This
-        /// rebuilds _prioList from the checked buttons and sends it to the service.
+        /// Before this runs, populateWindow must have filled _prioInfoList. This rebuilds _prioList
+        /// from the checked buttons and sends it to the service.
         /// </summary>
         private void BtnApply_Click(object sender, RoutedEventArgs e)
         {
+            if (_prioList == null) _prioList = new List<IMultiInterfacePriority>();
             _prioList.Clear();
             int index = 1; 
 
@@ -535,11 +536,12 @@ namespace Zalrevia
         }
 
         /// <summary>
-        /// Every Checked handler indexes _prioInfoList by its column. This relies on checking only
-        /// happening for columns that populateWindow filled.
+        /// Every Checked handler indexes _prioInfoList by its column, and does nothing for a column
+        /// that populateWindow did not fill.
         /// </summary>
         private void BtnVoice1_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 1) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[0];
             _VoiceInterfaceOld = _VoiceInterface;
             _VoiceInterface = getInterface(tmpInfo);            
@@ -547,6 +549,7 @@ namespace Zalrevia
 
         private void BtnVoice2_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 2) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[1];
             _VoiceInterfaceOld = _VoiceInterface;
             _VoiceInterface = getInterface(tmpInfo);
@@ -554,6 +557,7 @@ namespace Zalrevia
 
         private void BtnVoice3_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 3) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[2];
             _VoiceInterfaceOld = _VoiceInterface;
             _VoiceInterface = getInterface(tmpInfo);
@@ -561,6 +565,7 @@ namespace Zalrevia
 
         private void BtnVoice4_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 4) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[3];
             _VoiceInterfaceOld = _VoiceInterface;
             _VoiceInterface = getInterface(tmpInfo);
@@ -568,6 +573,7 @@ namespace Zalrevia
 
         private void BtnGaming1_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 1) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[0];
             _GameInterfaceOld = _GameInterface;
             _GameInterface = getInterface(tmpInfo);
@@ -575,6 +581,7 @@ namespace Zalrevia
 
         private void BtnGaming2_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 2) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[1];
             _GameInterfaceOld = _GameInterface;
             _GameInterface = getInterface(tmpInfo);
@@ -582,6 +589,7 @@ namespace Zalrevia
 
         private void BtnGaming3_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 3) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[2];
             _GameInterfaceOld = _GameInterface;
             _GameInterface = getInterface(tmpInfo);
@@ -589,6 +597,7 @@ namespace Zalrevia
 
         private void BtnGaming4_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 4) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[3];
             _GameInterfaceOld = _GameInterface;
             _GameInterface = getInterface(tmpInfo);
@@ -596,6 +605,7 @@ namespace Zalrevia
 
         private void BtnProd1_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 1) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[0];
             _ProdInterfaceOld = _ProdInterface;
             _ProdInterface = getInterface(tmpInfo);
@@ -603,6 +613,7 @@ namespace Zalrevia
 
         private void BtnProd2_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 2) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[1];
             _ProdInterfaceOld = _ProdInterface;
             _ProdInterface = getInterface(tmpInfo);
@@ -610,6 +621,7 @@ namespace Zalrevia
 
         private void BtnProd3_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 3) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[2];
             _ProdInterfaceOld = _ProdInterface;
             _ProdInterface = getInterface(tmpInfo);
@@ -617,6 +629,7 @@ namespace Zalrevia
 
         private void BtnProd4_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 4) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[3];
             _ProdInterfaceOld = _ProdInterface;
             _ProdInterface = getInterface(tmpInfo);
@@ -624,6 +637,7 @@ namespace Zalrevia
 
         private void BtnDL1_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 1) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[0];
             _DLInterfaceOld = _DLInterface;
             _DLInterface = getInterface(tmpInfo);
@@ -631,6 +645,7 @@ namespace Zalrevia
 
         private void BtnDL2_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 2) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[1];
             _DLInterfaceOld = _DLInterface;
             _DLInterface = getInterface(tmpInfo);
@@ -638,6 +653,7 @@ namespace Zalrevia
 
         private void BtnDL3_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 3) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[2];
             _DLInterfaceOld = _DLInterface;
             _DLInterface = getInterface(tmpInfo);
@@ -645,6 +661,7 @@ namespace Zalrevia
 
         private void BtnDL4_Checked(object sender, RoutedEventArgs e)
         {
+            if (_prioInfoList.Count < 4) return;
             InterfacePrioInfo tmpInfo = _prioInfoList[3];
             _DLInterfaceOld = _DLInterface;
             _DLInterface = getInterface(tmpInfo);
