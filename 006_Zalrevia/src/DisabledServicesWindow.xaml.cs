@@ -2,6 +2,7 @@ using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using System.Windows;
 using UIUtils;
 
@@ -95,13 +96,13 @@ namespace Zalrevia
         }
 
 
-        private void BtnEnableYes_Click(object sender, RoutedEventArgs e)
+        private async void BtnEnableYes_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 // Any nonzero result, including -2 for a start failure or timeout, switches the
                 // window to the error panel.
-                if (CallProcess() != 0)
+                if (await Task.Run(() => CallProcess()) != 0)
                 {
                     ShowError();
                 }
