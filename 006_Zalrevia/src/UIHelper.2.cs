@@ -646,7 +646,7 @@ namespace Zalrevia
 
                 if ((newni.type == NotificationType.suggestPhyClear) || (newni.type == NotificationType.suggestConnectClear))
                 {
-                    if ((newni.type == NotificationType.suggestPhyClear) && (ni.type == NotificationType.suggestConnect) && (ni.apinfo != null) && ni.apinfo.BSSID == newni.apinfo.BSSID)
+                    if (((newni.type == NotificationType.suggestPhyClear) && (ni.type == NotificationType.suggestPhy)) || ((newni.type == NotificationType.suggestConnectClear) && (ni.type == NotificationType.suggestConnect)))
                         continue;
                 }
 
@@ -782,8 +782,17 @@ namespace Zalrevia
                     catch (Exception e)
                     {
                         UIUtils.StaticLogger.logger.SendError("Exception calling kaps ConnectToAP - " + e.Message);
-                        // If the connect call throws, the thread returns without closing the
-                        // splash window or clearing currentlyAttemptingConnect.
+                        // If the connect call throws, the thread closes the splash window and
+                        // clears currentlyAttemptingConnect before returning.
+                        currentlyAttemptingConnect = false;
+                        try
+                        {
+                            Application.Current.Dispatcher.Invoke(() => { splash.Close(); });
+                        }
+                        catch (Exception ex)
+                        {
+                            UIUtils.StaticLogger.logger.SendWarn("Exception: " + ex.Message);
+                        }
                         return;
                     }
 
