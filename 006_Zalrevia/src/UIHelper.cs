@@ -715,9 +715,20 @@ namespace Zalrevia
                     catch (Exception e)
                     {
                         StaticLogger.logger.SendError("Exception calling kaps ConnectToAP - " + e.Message);
-                        // If ConnectToAP throws, the thread returns here. It skips the reset of
-                        // currentlyAttemptingConnect and the splash close below, so ShowDialog
-                        // keeps blocking until the window is closed some other way.
+                        // If ConnectToAP throws, the thread resets currentlyAttemptingConnect,
+                        // closes the splash and returns here without running the status loop.
+                        currentlyAttemptingConnect = false;
+                        try
+                        {
+                            Application.Current.Dispatcher.Invoke(new Action(() =>
+                            {
+                                splash.Close();
+                            }));
+                        }
+                        catch (Exception ex)
+                        {
+                            StaticLogger.logger.SendWarn("Exception: " + ex.Message);
+                        }
                         return;
                     }
 
