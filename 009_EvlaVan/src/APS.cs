@@ -80,7 +80,17 @@ namespace EvlaVan
                 // stays false.
                 _guidAsGuid = System.Guid.Parse(_guid);
                 _badInit = false;
-                Version driver_ver = DriverVersion;
+                if (MAIN.UnauthorizedPipeAccess) { throw new Exception("Unauthorized"); }
+                try
+                {
+                    _DriverVersion = Version.Parse(REGISTRY.GetDriverVersion(_guid));
+                }
+                catch (Exception dex)
+                {
+                    DEBUG.DEBUG_OUT(200, String.Format("APS[{0}].DriverVersion - EXCEPTION {1}\n", _index, dex.Message));
+                    _DriverVersion = new Version("0.0.0.0");
+                }
+                Version driver_ver = _DriverVersion;
                 DEBUG.DEBUG_OUT(10, MAIN.DbgHdr + string.Format("InitAdapterGuidIndexReferences: APS(index={0}): PARSED guid {1} [WiFi Driver: {2}] [SET _badInit = false]\n",
                 index, _guid,
                 driver_ver.ToString()));
@@ -132,7 +142,7 @@ namespace EvlaVan
         /// This runs at the start of almost every accessor. It re-reads the adapter count, and when
         /// set-up had failed it retries InitAdapterGuidIndexReferences, but only if the index is
         /// now below that count. For example, with index 1 and a count of 1 there is no retry. If
-        /// the count cannot be read, the object is marked bad and no retry is made.
+        /// the count cannot be read, the object is marked bad before that check.
         /// </summary>
         private void CheckForBadInit()
         {
@@ -141,8 +151,6 @@ namespace EvlaVan
             {
                 _badInit = true;
                 DEBUG.DEBUG_OUT(10, MAIN.DbgHdr + "CheckForBadInit: GetRegistryNumWifiAdapters failed [SET _badInit = true]\n");
-                // No retry on a stale count: the set-up reads DriverVersion, which comes back here.
-                return;
             }
 
             if (_badInit)
