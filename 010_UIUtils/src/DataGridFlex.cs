@@ -8,7 +8,7 @@ namespace UIUtils
     {
         /// <summary>
         /// The default is true, and the coerce callback does the wiring. It runs whenever a value
-        /// is set or coerced, so each call adds another set of handlers.
+        /// is set or coerced, and the handlers are wired only while the value is true.
         /// </summary>
         public static readonly DependencyProperty StretchProperty = DependencyProperty.RegisterAttached(
             "Stretch",
@@ -38,8 +38,13 @@ namespace UIUtils
                 throw new ArgumentException("This property may only be used on a DataGridFlex element");
             }
 
-            dataGrid.Loaded += DataGrid_Loaded;
-            dataGrid.SizeChanged += DataGrid_SizeChanged;
+            dataGrid.Loaded -= DataGrid_Loaded;
+            dataGrid.SizeChanged -= DataGrid_SizeChanged;
+            if ((bool)value)
+            {
+                dataGrid.Loaded += DataGrid_Loaded;
+                dataGrid.SizeChanged += DataGrid_SizeChanged;
+            }
             return value;
         }
 
