@@ -1,5 +1,5 @@
-using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
 
@@ -12,11 +12,11 @@ namespace UIUtils
     public class DynamicResourcesHelper : DependencyObject
     {
         /// <summary>
-        /// Static dictionaries keyed by element hold strong references, so the elements stay alive
-        /// for the lifetime of the app.
+        /// Static weak tables keyed by element do not keep the elements alive, so entries go away
+        /// once an element is collected.
         /// </summary>
-        private static readonly Dictionary<DependencyObject, string> _colorKeys = new Dictionary<DependencyObject, string>();
-        private static readonly Dictionary<DependencyObject, string> _targetProps = new Dictionary<DependencyObject, string>();
+        private static readonly ConditionalWeakTable<DependencyObject, string> _colorKeys = new ConditionalWeakTable<DependencyObject, string>();
+        private static readonly ConditionalWeakTable<DependencyObject, string> _targetProps = new ConditionalWeakTable<DependencyObject, string>();
 
         public static readonly DependencyProperty ColorKey =
             DependencyProperty.RegisterAttached("ColorKey", typeof(string),
@@ -51,7 +51,7 @@ namespace UIUtils
             // A null or non-string new value leaves the old stored key in place.
             if (e.NewValue is string key)
             {
-                _colorKeys[d] = key;
+                _colorKeys.AddOrUpdate(d, key);
             }
 
             ApplyBrushIfReady(d);
@@ -61,7 +61,7 @@ namespace UIUtils
         {
             if (e.NewValue is string prop)
             {
-                _targetProps[d] = prop;
+                _targetProps.AddOrUpdate(d, prop);
             }
 
             ApplyBrushIfReady(d);
