@@ -468,7 +468,7 @@ namespace UIUtils
                         // Three outcomes. With no suggestion, the current AP counts as best only
                         // if it shares the SSID of the first-ranked AP. If the suggestion is on
                         // the current SSID, the current AP is best. Otherwise the suggestion
-                        // notice carries _firstAP rather than _sugAP.
+                        // notice carries _sugAP.
                         if (_sugAP == null) //if no suggested AP found and we are on the first AP's SSID, report the first AP as best
                         {
                             if (_currentAP != null && _firstAP != null && _currentAP.SSID == _firstAP.SSID)
@@ -486,7 +486,7 @@ namespace UIUtils
                         }
                         else
                         {
-                            _suggestedAP.apinfo = _firstAP;
+                            _suggestedAP.apinfo = _sugAP;
                             if (isKapsEventReq == true)
                                 KAPSEvent?.Invoke(this, _suggestedAP);
                         }

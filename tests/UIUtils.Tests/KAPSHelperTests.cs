@@ -76,6 +76,16 @@ namespace UIUtils.Tests
         }
 
         [Fact]
+        public void TheBetterAPNoticeCarriesTheSuggestedAPRatherThanTheFirst()
+        {
+            // with the best AP on the deny list, it still heads the list but the next one is suggested
+            EvlaVan.IntelConnectFactory.CreateIntelConnect("", "", null).APS[0].Denylist =
+                new List<EvlaVan.DenylistEntry> { new EvlaVan.DenylistEntry { ssid = "HomeNet", bssid = "0a-00-00-00-00-01" } };
+            Assert.Equal("0a-00-00-00-00-01", _kaps.getAPs()[0].BSSID);
+            Assert.Equal("0a-00-00-00-00-03", _events.Single(e => e.type == NotificationType.BETTER_AP_FOUND).apinfo.BSSID);
+        }
+
+        [Fact]
         public void WithoutAClientEveryCheckIsFalseAndNothingThrows()
         {
             KAPSHelper kaps = new KAPSHelper((EvlaVan.IIntelConnect)null);
