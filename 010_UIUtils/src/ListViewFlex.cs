@@ -33,8 +33,13 @@ namespace UIUtils
             if (!(source is ListView))
                 throw new ArgumentException("This property may only be used on a ListView element");
 
-            listView.Loaded += ListView_Loaded;
-            listView.SizeChanged += ListView_SizeChanged;           
+            listView.Loaded -= ListView_Loaded;
+            listView.SizeChanged -= ListView_SizeChanged;
+            if ((bool)value)
+            {
+                listView.Loaded += ListView_Loaded;
+                listView.SizeChanged += ListView_SizeChanged;
+            }
 
             return value;
         }
