@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-// Moved from 003_ZaldeLio/src/MibeNo/IServiceManager.cs: the MibeNo types that only that copy
+// Moved from ZaldeLio/src/MibeNo/IServiceManager.cs: the MibeNo types that only that copy
 // declared. The types it repeats stay there, out of the build; each is built once, in this assembly.
 namespace MibeNo
 {
