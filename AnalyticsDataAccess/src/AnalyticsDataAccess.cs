@@ -246,11 +246,12 @@ namespace AnalyticsDataAccess
         }
 
         /// <summary>
-        /// Starts the poller at most once; later subscribers reuse the running worker.
+        /// Starts the poller at most once; later subscribers reuse the running worker. A worker
+        /// that is still stopping after a cancel is queued to start again when it completes.
         /// </summary>
         private void StartMonitoring()
         {
-            if (!_backgroundWorker.IsBusy)
+            if (!_backgroundWorker.IsBusy || _backgroundWorker.CancellationPending)
             {
                 _backgroundWorker.RunWorkerAsync();
             }

@@ -58,18 +58,17 @@ namespace Zalrevia
             {
                 gridHeader.Visibility = Visibility.Hidden;
                 gridNormal.Visibility = Visibility.Visible;
+                // The row is marked hidden before the first updateStats call, so the label shows
+                // the hidden-network text and a zero score from the start.
+                if (info.SSID == "")
+                {
+                    isHiddenNetwork = true;
+                }
                 updateStats(info);
                 // A null handler leaves the event unchanged, so the parameterless constructor
                 // subscribes nothing.
                 connectClickedEvent += clickedhandler;
                 collapseChangedEvent += collapseChangehandler;
-                // The row is marked hidden only after the first updateStats call. Until
-                // updateStats runs again, the label shows the empty SSID and the raw score instead
-                // of the hidden-network text.
-                if (info.SSID == "")
-                {
-                    isHiddenNetwork = true;
-                }
             }
             // Assigned after updateStats, so that call never takes the interface branch. The lines
             // below disable connecting and hide the band instead.

@@ -214,7 +214,9 @@ namespace Zalrevia
                             {
                                 recColl.Add(TypeToRec[ni.type]);
                             }
-                            _TypeToUpdate.Add(ni.type, 0);
+                            // A dismissed item leaves its counter behind, so the counter is set
+                            // rather than added.
+                            _TypeToUpdate[ni.type] = 0;
                         }
                         // Restores an item that is tracked but was taken out of the visible
                         // collection, unless it is hidden for this key.

@@ -1071,9 +1071,9 @@ namespace Zalrevia
             // check for low linkspeed
             if (recentSD != null)
             {
-                // recentSD is only ever a Helix roam or move event, so its Type is compared here
-                // against a Connect event type value.
-                if (recentSD.Type == (uint)ConnectEventTypes.StoreAndDownload)
+                // recentSD is the most recent Helix roam or move event: a roam event posts low
+                // link speed, an in-move event clears it.
+                if (recentSD.Type == (uint)HelixEventTypes.HelixRoamEvent)
                 {
                     var eavData = JsonConvert.DeserializeObject<Dictionary<String, String>>(recentSD.EAVData);
                     string eventstr = StringDB.RecEthLowLinkspeed;
